@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class EnableTest : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+    
+    }
+
+    void OnEnable()
+    {
+
+    }
+}

@@ -1,0 +1,953 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+// Token: 0x020001BF RID: 447
+public class NGUIScreen_GameOver : NGUIScreen_Base
+{
+	// Token: 0x0600107C RID: 4220 RVA: 0x0000E470 File Offset: 0x0000C670
+	public override void OnEnable()
+	{
+		base.OnEnable();
+		GameState gameState = GameState.Instance();
+		CurrentGameState currentGameState = (!(gameState)) ? NGUIManager.Instance().mCurrentState : gameState.mCurrentState;
+		if (currentGameState != CurrentGameState.GS_GameOver)
+		{
+			return;
+		}
+		int num = GameState.Instance().GetTriCount();
+		num -= this.ThePlayer().roundStats.trisCollected;
+		this.totalTris.text = "tri-emoticon " + num.ToString("n0");
+		
+		base.StopCoroutine("CalculateRankDelayed");
+		this.shareBtn.SetActive(false);
+		this.controlsToggleButton.SetActive(false);
+		if (!this.initialized)
+		{
+			this.initialized = true;
+			UIEventListener uieventListener = UIEventListener.Get(this.leaderboardBtn);
+			uieventListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uieventListener.onClick, new UIEventListener.VoidDelegate(this.onClickGameOver_GotoLeaderboards));
+			UIEventListener uieventListener2 = UIEventListener.Get(this.shareBtn);
+			uieventListener2.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uieventListener2.onClick, new UIEventListener.VoidDelegate(this.onClickGameOver_Share));
+			UIEventListener uieventListener3 = UIEventListener.Get(this.fullVersionBtn);
+			uieventListener3.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uieventListener3.onClick, new UIEventListener.VoidDelegate(this.onClickFullVersion));
+		}
+		if (!IAPManager.IsLimitedDemo())
+		{
+			this.fullVersionBtn.SetActive(false);
+			this.retryBtn.SetActive(true);
+			this.playAgainBtn.SetActive(false);
+		}
+		else
+		{
+			this.retryBtn.SetActive(false);
+			this.playAgainBtn.SetActive(true);
+		}
+		this.UpdateLeaderboardBTN();
+		if (this.lastGameState != currentGameState && currentGameState == CurrentGameState.GS_GameOver)
+		{
+			this.lastGameState = currentGameState;
+			base.StartCoroutine("DoEndGameSequence");
+			if (gameState)
+			{
+				gameState.BetweenRoundRelayCheck();
+			}
+		}
+		NGUIManager.Instance().screen_Objectives.UpdateSelectedAbilities(this.ThePlayer());
+	}
+
+	// Token: 0x0600107E RID: 4222 RVA: 0x0000E768 File Offset: 0x0000C968
+	private void AdFinished(bool success, string error)
+	{
+		if (success)
+		{
+			GameState.Instance().mDemoLives = GameState.LIVES;
+			PurchaseInventorySave.SetInt("DemoLives", GameState.Instance().mDemoLives, true);
+			SaveGame.SetLong("lifeSaveTime", DateTime.Now.Ticks);
+			SaveGame.Save(false, false, false);
+			this.resetBtnLabel.text = GameState.Instance().mDemoLives.ToString();
+			CylelinAnalytics.WatchedAd("game_over", "unskippable");
+		}
+		else
+		{
+			NGUIManager.Instance().Dialog("Error", "Ads are not available. Please wait 30 seconds...", DialogType.NO_BUTTONS, null, null, null);
+			base.StartCoroutine(this.WaitForFakeAd());
+		}
+	}
+
+	// Token: 0x0600107F RID: 4223 RVA: 0x0000E830 File Offset: 0x0000CA30
+	public void OnStoreLoadComplete(bool success, string error)
+	{
+		if (success)
+		{
+			CylelinAnalytics.StartAppPurchase("gameover_" + IAPManager.FULLVERSION_PRODUCTID);
+			IAPManager.InitiateProductPurchase(IAPManager.FULLVERSION_PRODUCTID, new Action<bool, string, string>(this.PurchaseComplete));
+		}
+		else
+		{
+			NGUIManager.Instance().Dialog("Error", "Store could not be loaded, please check your internet connection.", DialogType.OK, null, null, null);
+		}
+	}
+
+	// Token: 0x06001080 RID: 4224 RVA: 0x0000E890 File Offset: 0x0000CA90
+	public void onClickFullVersion(GameObject obj)
+	{
+		if (!IAPManager.IsStoreReady())
+		{
+			IAPManager.LoadAppStore(new Action<bool, string>(this.OnStoreLoadComplete));
+		}
+		else if (Application.internetReachability != NetworkReachability.NotReachable)
+		{
+			CylelinAnalytics.StartAppPurchase("gameover_" + IAPManager.FULLVERSION_PRODUCTID);
+			IAPManager.InitiateProductPurchase(IAPManager.FULLVERSION_PRODUCTID, new Action<bool, string, string>(this.PurchaseComplete));
+		}
+		else
+		{
+			NGUIManager.Instance().Dialog("Error", "Internet is not available.", DialogType.OK, null, null, null);
+		}
+	}
+
+	// Token: 0x06001081 RID: 4225 RVA: 0x0000E914 File Offset: 0x0000CB14
+	public void PurchaseComplete(bool success, string error, string id)
+	{
+		if (success)
+		{
+			this.resetBtnLabel.text = "RETRY";
+			this.fullVersionBtn.SetActive(false);
+			GameState.Instance().AddTris(500, "purchase", false);
+			PurchaseInventorySave.SetInt(IAPManager.FULLVERSION_REWARD, 1, true);
+			CylelinAnalytics.AppPurchase(id);
+			NGUIManager.Instance().screen_Upsell.gameObject.SetActive(false);
+		}
+	}
+
+	// Token: 0x06001082 RID: 4226 RVA: 0x0000E9A4 File Offset: 0x0000CBA4
+	private void UpdateLeaderboardBTN()
+	{
+		bool isPrologue = false;
+		GameState gameState = GameState.Instance();
+		bool active = !isPrologue && gameState.currentMasterWorldInfo != null && gameState.currentMasterWorldInfo.hasLeaderboards;
+		this.leaderboardBtn.SetActive(active);
+	}
+
+	private void Update()
+	{
+		string text = string.Empty;
+		if (NGUIScreen_Leaderboards.GetCountdownText(out text))
+		{
+			this.countdownLabel.text = "World Reset: " + text;
+		}
+		else
+		{
+			this.countdownLabel.text = string.Empty;
+		}
+	}
+
+	// Token: 0x06001084 RID: 4228 RVA: 0x0000EA25 File Offset: 0x0000CC25
+	private void OnPlayerPanelDismissed()
+	{
+		this.showingPlayerScreen = false;
+	}
+
+	// Token: 0x06001085 RID: 4229 RVA: 0x0000EA30 File Offset: 0x0000CC30
+	public override void OnDisable()
+	{
+		base.OnDisable();
+		GameState gameState = GameState.Instance();
+		if (gameState)
+		{
+			this.lastGameState = gameState.mCurrentState;
+		}
+		base.StopCoroutine("DoStatsLabelUpdates");
+		this.showPlayAgain = false;
+	}
+
+	// Token: 0x06001086 RID: 4230 RVA: 0x0000EA70 File Offset: 0x0000CC70
+	public void WatchAdEndGame()
+	{
+		if (Application.internetReachability != NetworkReachability.NotReachable)
+		{
+			AdManager.ShowAd(AdManager.unskippable, new AdManager.AdCallback(AdFinished));
+		}
+		else
+		{
+			NGUIManager.Instance().Dialog("Error", "Internet is not available. Please wait 30 seconds...", DialogType.NO_BUTTONS, null, null, null);
+			GameState.Instance().StartCoroutine(this.WaitForFakeAd());
+		}
+	}
+
+	
+	// Token: 0x06001087 RID: 4231 RVA: 0x0000EAFC File Offset: 0x0000CCFC
+	private void onClickGameOver_PlayAgain(GameObject obj)
+	{
+		if (IAPManager.IsLimitedDemo() && GameState.Instance().mDemoLives <= 0)
+		{
+			NGUIManager.Instance().screen_Upsell.EnableScreen();
+			return;
+		}
+		if (this.Game())
+		{
+			this.Game().NotifyPlayerRestart();
+		}
+	}
+
+	// Token: 0x06001088 RID: 4232 RVA: 0x0000EB2F File Offset: 0x0000CD2F
+	private IEnumerator WaitForFakeAd()
+	{
+		yield return new WaitForSeconds(30f);
+		NGUIManager.Instance().DialogClose();
+		this.AdFinished(true, string.Empty);
+		yield break;
+	}
+
+	// Token: 0x06001089 RID: 4233 RVA: 0x0000EB4A File Offset: 0x0000CD4A
+	private void onClick_Main(GameObject obj)
+	{
+		if (this.Game())
+		{
+			this.Game().GotoLaunchScreen_Async(true, false);
+		}
+	}
+
+	// Token: 0x0600108A RID: 4234 RVA: 0x0000EB6C File Offset: 0x0000CD6C
+	public void SetRankLabelText(string text, bool instant = false)
+	{
+		if (instant || !base.gameObject.activeInHierarchy)
+		{
+			this.rankLabel.text = text;
+		}
+		else
+		{
+			base.StartCoroutine(this.DoSetRankLableText(text));
+		}
+	}
+
+	// Token: 0x0600108B RID: 4235 RVA: 0x0000EB9B File Offset: 0x0000CD9B
+	private IEnumerator DoSetRankLableText(string text)
+	{
+		this.rankLabel.gameObject.SendMessage("OnClick");
+		yield return new WaitForSeconds(0.25f);
+		this.rankLabel.text = text;
+		yield break;
+	}
+
+	// Token: 0x0600108C RID: 4236 RVA: 0x0000EBB1 File Offset: 0x0000CDB1
+	private void ScoreSubmitted()
+	{
+		this.submittedScore = true;
+		if (Debug.isDebugBuild)
+		{
+			Debug.Log("Score submitted successfully. Calulating rank next...");
+		}
+	}
+
+	// Token: 0x0600108D RID: 4237 RVA: 0x0000EBE1 File Offset: 0x0000CDE1
+	private void ScoreFailed(string reason)
+	{
+		this.SetRankLabelText("Score submission error!", false);
+		this.shouldCalculateRank = false;
+		Debug.Log("Score submission error: " + reason);
+	}
+
+	// Token: 0x0600108E RID: 4238 RVA: 0x0000EC04 File Offset: 0x0000CE04
+	public void OnClickStore()
+	{
+		if (RaceTheSunHUD.Instance())
+		{
+			NGUIManager.Instance().EndScreenHighlight();
+			NGUIManager.Instance().UnlockButtonSelection();
+		}
+		NGUIManager.Instance().screen_Store.EnableScreen();
+	}
+
+	// Token: 0x0600108F RID: 4239 RVA: 0x0000EC34 File Offset: 0x0000CE34
+	private void OnScoreUpload()
+	{
+		string text = "Submitted Score. Calculating Rank...";
+		this.SetRankLabelText(text, false);
+	}
+
+	// Token: 0x06001090 RID: 4240 RVA: 0x0000EC54 File Offset: 0x0000CE54
+	private void OnRankCalculated(int rank)
+	{
+		if (rank > 0)
+		{
+			string text = "Daily Rank: ";
+			this.SetRankLabelText(text + rank.ToString("n0"), false);
+		}
+		else
+		{
+			this.SetRankLabelText("Couldn't Calculate Rank...", false);
+		}
+	}
+
+	// Token: 0x06001091 RID: 4241 RVA: 0x0000EC93 File Offset: 0x0000CE93
+	private void OnScoreUploadFailed(string reason)
+	{
+		this.SetRankLabelText("Failed to submit score:\n" + reason, false);
+	}
+
+	// Token: 0x06001092 RID: 4242 RVA: 0x0000ECA8 File Offset: 0x0000CEA8
+	public void NotifyRoundFinished(string deathMessage, bool newHighScore)
+	{
+		this.submittedScore = false;
+		this.shouldCalculateRank = false;
+		this.gotNewHighScore = newHighScore;
+		this.endGameEpitaph.text = deathMessage;
+		GameState gameState = this.Game();
+		if (Platform.IsInitialized() && gameState.ShouldSubmitHighscore())
+		{
+			string text = "Submitting Score...";
+			this.SetRankLabelText(text, true);
+			this.Game().StartCoroutine(Platform.SubmitScore(gameState.currentMasterWorldInfo, gameState.mPlayer.Score(), new Action(this.OnScoreUpload), new Action<int>(this.OnRankCalculated), new Action<string>(this.OnScoreUploadFailed)));
+		}
+		else
+		{
+			this.SetRankLabelText(string.Empty, true);
+		}
+	}
+
+	// Token: 0x06001093 RID: 4243 RVA: 0x0000ED5B File Offset: 0x0000CF5B
+	public void NotifySubmittedScore()
+	{
+		this.submittedScore = true;
+	}
+
+	// Token: 0x06001094 RID: 4244 RVA: 0x0000ED64 File Offset: 0x0000CF64
+	public void CalulateRankFailed(string message)
+	{
+		this.SetRankLabelText(message, false);
+	}
+
+	// Token: 0x06001095 RID: 4245 RVA: 0x0000EE47 File Offset: 0x0000D047
+	public IEnumerator DoObjectivesHint()
+	{
+		Player player = this.ThePlayer();
+		int roundsPlayed = (int)player.StatsLogic().GetStat(player.Stats(), PlayerStatType.RoundsPlayed, true);
+		if (player.Stats().Level > 1 || this.showedObjectivesHint || roundsPlayed < 2)
+		{
+			yield break;
+		}
+		yield return new WaitForSeconds(0.5f);
+		NGUIManager.Instance().DoScreenHighlight(this.objectivesPanel.objectivesCenterObj, StringManager.GetString("explain_tasks", true), true, 0.6f);
+		this.showedObjectivesHint = true;
+		while (NGUIManager.isShowingHighlight)
+		{
+			yield return null;
+		}
+		yield break;
+	}
+
+	// Token: 0x06001096 RID: 4246 RVA: 0x0000EE53 File Offset: 0x0000D053
+	private IEnumerator WaitForGameOverScreenToBeTopMost()
+	{
+		while (NGUIManager.TopMostScreen() != this)
+		{
+			yield return null;
+		}
+		yield break;
+	}
+
+	// Token: 0x06001097 RID: 4247 RVA: 0x0000EE6E File Offset: 0x0000D06E
+	private IEnumerator DoAssignAbilitiesHint()
+	{
+		this.configureShipBtn.SetActive(false);
+		yield return new WaitForSeconds(0.75f);
+		this.configureShipBtn.SetActive(true);
+		NGUIManager.Instance().DoScreenHighlight(this.configureShipBtn, "Select the \"Change Ship\" button to assign the Magnet ability.", false, 0.5f);
+		NGUIManager.Instance().LockSelectionToButton(this.configureShipBtn);
+		while (NGUIManager.isShowingHighlight)
+		{
+			yield return null;
+		}
+		NGUIManager.Instance().UnlockButtonSelection();
+		yield return base.StartCoroutine(this.WaitForGameOverScreenToBeTopMost());
+		yield break;
+	}
+
+	// Token: 0x06001098 RID: 4248 RVA: 0x0000EE7A File Offset: 0x0000D07A
+	private IEnumerator DoDailyChallengeHint()
+	{
+		if (SaveGame.GetInt("didDailyChallengeHint", 0) == 0)
+		{
+			SaveGame.SetInt("didDailyChallengeHint", 1);
+			yield return new WaitForSeconds(0.5f);
+			NGUIManager.Instance().DoScreenHighlight(this.dailyChallengeFocus.gameObject, "Each day, the world will contain these 3 items. Collect them daily for bonus tri-emoticon. Collect all 3 for an additional bonus.", true, 0.5f);
+			while (NGUIManager.isShowingHighlight)
+			{
+				yield return null;
+			}
+			yield return base.StartCoroutine(this.WaitForGameOverScreenToBeTopMost());
+		}
+		yield break;
+	}
+
+	// Token: 0x06001099 RID: 4249 RVA: 0x0000EE86 File Offset: 0x0000D086
+	private IEnumerator DoStoreHint()
+	{
+		if (SaveGame.GetInt("didStoreHint", 0) == 0)
+		{
+			SaveGame.SetInt("didStoreHint", 1);
+			yield return new WaitForSeconds(0.75f);
+			this.mStoreBtn.SetActive(true);
+			NGUIManager.Instance().DoScreenHighlight(this.mStoreBtn, "You earned some tri-emoticon!\n Visit the upgrades screen to find new trails, ships, and other items for your futile race against the sun.", false, 0.5f);
+			NGUIManager.Instance().LockSelectionToButton(this.mStoreBtn);
+			while (NGUIManager.isShowingHighlight)
+			{
+				yield return null;
+			}
+			yield return base.StartCoroutine(this.WaitForGameOverScreenToBeTopMost());
+		}
+		yield break;
+	}
+
+	// Token: 0x0600109A RID: 4250 RVA: 0x0000EE92 File Offset: 0x0000D092
+	private void OnClickGameOver_PlayerScreen()
+	{
+		this.showingPlayerScreen = true;
+		if (RaceTheSunHUD.Instance())
+		{
+			NGUIManager.Instance().EndScreenHighlight();
+			NGUIManager.Instance().UnlockButtonSelection();
+		}
+	}
+
+	// Token: 0x0600109B RID: 4251 RVA: 0x0000EEBE File Offset: 0x0000D0BE
+	public override void ResetDefaultSelection()
+	{
+		this.showingPlayerScreen = false;
+	}
+
+	// Token: 0x0600109C RID: 4252 RVA: 0x0000EEC7 File Offset: 0x0000D0C7
+	private void onClickGameOver_GotoLeaderboards(GameObject obj)
+	{
+		this.Game().ActivateLeaderboard(this.Game().currentMasterWorldInfo);
+	}
+
+	// Token: 0x0600109D RID: 4253 RVA: 0x0000EEE0 File Offset: 0x0000D0E0
+	private void onClickGameOver_Share(GameObject obj)
+	{
+		Player mPlayer = GameState.Instance().mPlayer;
+		string msg = string.Empty;
+		if (this.gotNewHighScore)
+		{
+			msg = StringManager.GetString("social_HighScore", true);
+			string.Format(msg, mPlayer.Score());
+			return;
+		}
+		int num = UnityEngine.Random.Range(0, 2);
+		string arg = string.Empty;
+		string arg2 = string.Empty;
+		if (!string.IsNullOrEmpty(mPlayer.DeathMethod))
+		{
+			arg2 = string.Format(StringManager.GetString("social_MethodofDeath", true), mPlayer.DeathMethod);
+		}
+		switch (num)
+		{
+		case 0:
+			msg = StringManager.GetString("social_TimeBased", true);
+			arg = mPlayer.LatestRoundTime().ToString() + " " + StringManager.GetString("social_Seconds", true);
+			break;
+		case 1:
+			msg = StringManager.GetString("social_RegionBased", true);
+			arg = mPlayer.Stage().ToString();
+			break;
+		case 2:
+			msg = StringManager.GetString("social_ScoreBased", true);
+			arg = mPlayer.Score().ToString();
+			break;
+		}
+		string.Format(msg, arg, arg2);
+	}
+
+	// Token: 0x0600109E RID: 4254 RVA: 0x0000F039 File Offset: 0x0000D239
+	public void onClickGameOver_ControlsToggle(GameObject source)
+	{
+		if (GameState.IsVRMode())
+		{
+			VRControls.ToggleControls();
+		}
+		this.UpdateControlsToggleLabel();
+	}
+
+	// Token: 0x0600109F RID: 4255 RVA: 0x0000F062 File Offset: 0x0000D262
+	private void UpdateControlsToggleLabel()
+	{
+		NGUIScreen_GameHud.UpdateControlsToggleLabel(this.controlsToggleLabel);
+	}
+
+	// Token: 0x060010A0 RID: 4256 RVA: 0x0000F074 File Offset: 0x0000D274
+	public void UpdateRoundStatsScreen(GameState game)
+	{
+		Player player = (!game) ? null : game.mPlayer;
+		long num = (!player) ? 12121212L : player.Score();
+		NGUIManager.UpdateLabel("ScoreLabel", num.ToString("n0") ?? "");
+		base.StartCoroutine(this.DoScoreCountUp(0f, 2f, num));
+		if (player)
+		{
+			this.endGameStats = new string[5];
+			this.endGameStats[0] = "Regions Cleared: " + GameState.Instance().spawnManager.CurrentStage().ToString("n0");
+			this.endGameStats[1] = "Tris Collected: " + player.LastRoundCoinsCollected().ToString("n0");
+			this.endGameStats[2] = "Tri Points:" + player.ExtraPoints().ToString("n0");
+			this.endGameStats[3] = "Max Multiplier: " + player.LastRoundMaxMultiplier().ToString("n0");
+			this.endGameStats[4] = "Distance Traveled: " + ((int)player.Distance()).ToString("n0");
+			this.specialOfferText = new string[2];
+			this.fullVersionLabel.text = "*Unlimited heart-emoticon\n*Bonus! tri-emoticon500\n" + IAPManager.GetProductPriceString(IAPManager.FULLVERSION_PRODUCTID);
+			string text = string.Empty;
+			if (this.gotNewHighScore)
+			{
+				text = "NEW HIGHSCORE";
+				NGUIManager.ActivateCodeEvent("DoHighscoreAnim");
+			}
+			this.highscoreBanner.text = text;
+		}
+		else
+		{
+			this.endGameStats = new string[4];
+			this.endGameStats[0] = "Tris Collected: 15454";
+			this.endGameStats[1] = "Tri Points: 115,151,515";
+			this.endGameStats[2] = "Max Multiplier: 15";
+			this.endGameStats[3] = "Distance Traveled: 151,351,884";
+		}
+	}
+
+	// Token: 0x060010A1 RID: 4257 RVA: 0x0000F2B8 File Offset: 0x0000D4B8
+	private double lerpDouble(double from, double to, double t)
+	{
+		if (t < 0.0)
+		{
+			return from;
+		}
+		if (t > 1.0)
+		{
+			return to;
+		}
+		return (to - from) * t + from;
+	}
+
+	// Token: 0x060010A2 RID: 4258 RVA: 0x0000F2FD File Offset: 0x0000D4FD
+	public override void NotifyBecameTopmost()
+	{
+		base.NotifyBecameTopmost();
+	}
+
+	// Token: 0x060010A3 RID: 4259 RVA: 0x0000F305 File Offset: 0x0000D505
+	private IEnumerator DoScoreCountUp(float delay, float duration, long score)
+	{
+		yield return new WaitForSeconds(delay);
+		UILabel label = this.scoreLabel.GetComponent<UILabel>();
+		label.text = "0";
+		float timeLeft = duration;
+		while (timeLeft > 0f)
+		{
+			timeLeft -= Time.deltaTime;
+			long cur = (long)this.lerpDouble(0.0, (float)score, (duration - timeLeft) / duration);
+			label.text = cur.ToString("n0");
+			yield return null;
+		}
+		label.text = score.ToString("n0");
+		yield break;
+	}
+
+	// Token: 0x060010A4 RID: 4260 RVA: 0x0000F32D File Offset: 0x0000D52D
+	private bool PressedAnyKey()
+	{
+		return Input.anyKeyDown || Input.GetMouseButtonDown(0);
+	}
+
+	// Token: 0x060010A5 RID: 4261 RVA: 0x0000F342 File Offset: 0x0000D542
+	private IEnumerator WaitForTriCountUp()
+	{
+		base.StartCoroutine(this.DoTriCountUp(0f, 2f));
+		while (this.m_CountingTris && !this.PressedAnyKey())
+		{
+			yield return null;
+		}
+		this.m_CountingTris = false;
+		this.totalTris.text = "tri-emoticon" + GameState.Instance().GetTriCount().ToString("n0");
+		yield break;
+	}
+
+	// Token: 0x060010A6 RID: 4262 RVA: 0x0000F360 File Offset: 0x0000D560
+	private IEnumerator DoTriCountUp(float delay, float duration)
+	{
+		this.m_CountingTris = true;
+		yield return new WaitForSeconds(delay);
+		Player p = GameState.Instance().mPlayer;
+		int startTris = GameState.Instance().GetTriCount() - p.roundStats.trisCollected;
+		int currentTris = GameState.Instance().GetTriCount();
+		if (currentTris > startTris)
+		{
+			this.m_RoundTrisParent.gameObject.SetActive(true);
+			this.m_RoundTrisParent.gameObject.SendMessage("OnPress", true);
+			this.m_RoundTrisCounter.text = "tri-emoticon:0";
+			yield return new WaitForSeconds(0.75f);
+			float triCountUpTime = 0.75f;
+			int total = p.roundStats.trisCollected;
+			yield return base.StartCoroutine(this.DoFloatExtraTrisMessage(total, "Found: " + total, 0.75f, triCountUpTime));
+			bool gotACollectible = false;
+			for (int i = 0; i < DailyCollectibles.NUM_COLLECTIBLES; i++)
+			{
+				if (p.roundStats.foundCollectibles[i])
+				{
+					gotACollectible = true;
+					int amount = DailyCollectibles.GetRewardAmount(i);
+					total += amount;
+					this.objectivesPanel.StartCoroutine(this.objectivesPanel.DoCompleteDailyRewardFlash(i, 0.1f));
+					yield return base.StartCoroutine(this.DoFloatExtraTrisMessage(total, this.m_DailyRewardEmoticons[i] + ": " + amount, 1.5f, triCountUpTime));
+				}
+			}
+			if (gotACollectible && DailyCollectibles.GetCollectibleCountForToday() == DailyCollectibles.NUM_COLLECTIBLES)
+			{
+				int amount2 = DailyCollectibles.COMPLETION_REWARD_AMOUNT;
+				total += amount2;
+				this.objectivesPanel.StartCoroutine(this.objectivesPanel.DoCompleteDailyRewardFlash(0, 0f));
+				this.objectivesPanel.StartCoroutine(this.objectivesPanel.DoCompleteDailyRewardFlash(1, 0.3f));
+				this.objectivesPanel.StartCoroutine(this.objectivesPanel.DoCompleteDailyRewardFlash(2, 0.6f));
+				yield return base.StartCoroutine(this.DoFloatExtraTrisMessage(total, string.Concat(new object[]
+				{
+					this.m_DailyRewardEmoticons[0],
+					"+",
+					this.m_DailyRewardEmoticons[1],
+					"+",
+					this.m_DailyRewardEmoticons[2],
+					": ",
+					amount2
+				}), 1.5f, triCountUpTime));
+			}
+			if (p.roundStats.levelUpTriRewardTotal > 0)
+			{
+				int amount3 = p.roundStats.levelUpTriRewardTotal;
+				total += amount3;
+				yield return base.StartCoroutine(this.DoFloatExtraTrisMessage(total, "Leveled up: " + amount3, 1f, triCountUpTime));
+			}
+			if (IAPManager.IsTriDoublerEnabled())
+			{
+				total *= 2;
+				yield return base.StartCoroutine(this.DoFloatExtraTrisMessage(total, "tri-emoticon DOUBLER!", 0.75f, triCountUpTime));
+			}
+			yield return new WaitForSeconds(0.5f);
+			this.m_RoundTrisParent.gameObject.SendMessage("OnClick");
+			yield return new WaitForSeconds(0.25f);
+			this.CountUpTrisOnLabel(this.totalTris, startTris, currentTris, 0f);
+			this.totalTris.SendMessage("OnClick");
+			yield return new WaitForSeconds(0.5f);
+			this.m_RoundTrisParent.gameObject.SetActive(false);
+		}
+		this.m_CountingTris = false;
+		yield break;
+	}
+
+	// Token: 0x060010A7 RID: 4263 RVA: 0x0000F38E File Offset: 0x0000D58E
+	private IEnumerator DoFloatExtraTrisMessage(int newTriCount, string description, float holdTime, float countUpTimeMax)
+	{
+		GameObject newObj = UnityEngine.Object.Instantiate<GameObject>(this.m_ExtraTrisLabelTemplate.gameObject, this.m_RoundTrisCounter.transform.position, this.m_ExtraTrisLabelTemplate.transform.rotation);
+		UnityEngine.Object.Destroy(newObj, 2f);
+		newObj.transform.parent = this.m_ExtraTrisLabelTemplate.transform.parent;
+		newObj.transform.localScale = Vector3.one;
+		newObj.transform.localPosition = Vector3.zero;
+		newObj.SetActive(true);
+		newObj.GetComponent<UILabel>().text = description;
+		yield return new WaitForSeconds(holdTime);
+		newObj.SendMessage("OnPress", true);
+		yield return new WaitForSeconds(0.25f);
+		float num = Math.Min((float)(newTriCount - this.m_TriCountUpCurrentValue) * 0.1f, countUpTimeMax);
+		this.CountUpTrisOnLabel(this.m_RoundTrisCounter, this.m_TriCountUpCurrentValue, newTriCount, num);
+		this.m_TriCountUpCurrentValue = newTriCount;
+		this.m_RoundTrisCounter.SendMessage("OnClick");
+		yield return new WaitForSeconds(num);
+		yield break;
+	}
+
+	// Token: 0x060010A8 RID: 4264 RVA: 0x0000F3C4 File Offset: 0x0000D5C4
+	public void CountUpTrisOnLabel(UILabel label, int startCount, int targetCount, float lerpTime)
+	{
+		label.StopAllCoroutines();
+		label.StartCoroutine(this.DoCountUpTrisOnLabel(label, startCount, targetCount, lerpTime));
+	}
+
+	// Token: 0x060010A9 RID: 4265 RVA: 0x0000F3E0 File Offset: 0x0000D5E0
+	private IEnumerator DoCountUpTrisOnLabel(UILabel label, int startCount, int targetCount, float lerpTime)
+	{
+		StringBuilder labelHelper = new StringBuilder();
+		float timeLeft = lerpTime;
+		float timeSinceSound = 0f;
+		while (timeLeft >= 0f)
+		{
+			timeSinceSound += Time.deltaTime;
+			if (timeSinceSound > this.m_TriCountUpSoundDelay && this.m_TriCountUpSound)
+			{
+				AudioSource fxGenerator = Camera.main.GetComponent<AudioSource>();
+				this.ThePlayer().MusicGenerator().PlayOneShotFX(this.m_TriCountUpSound, fxGenerator, 1f);
+			}
+			yield return null;
+			timeLeft -= Time.deltaTime;
+			float t = Mathf.Clamp(1f - timeLeft / lerpTime, 0f, 1f);
+			int countUpInt = (int)Mathf.Lerp((float)startCount, (float)targetCount, t);
+			labelHelper.Length = 0;
+			labelHelper.Append("tri-emoticon").Append(countUpInt.ToString("n0"));
+			label.text = labelHelper.ToString();
+		}
+		label.text = "tri-emoticon" + targetCount.ToString("n0");
+		yield return null;
+		yield break;
+	}
+
+	// Token: 0x060010AA RID: 4266 RVA: 0x0000F412 File Offset: 0x0000D612
+	private IEnumerator DoStatsLabelUpdates()
+	{
+		this.endGameStatsIndex = 0;
+		if (UnityEngine.Object.Equals(this.endGameRunStatsLabel, null))
+		{
+			Debug.Log("Couldn't find end game stats label!");
+			yield break;
+		}
+		while (this.endGameStats != null)
+		{
+			this.endGameStatsIndex = (this.endGameStatsIndex + 1) % this.endGameStats.Length;
+			this.endGameRunStatsLabel.gameObject.SendMessage("OnClick");
+			yield return new WaitForSeconds(0.25f);
+			this.endGameRunStatsLabel.text = this.endGameStats[this.endGameStatsIndex];
+			yield return new WaitForSeconds(3f);
+		}
+		yield break;
+	}
+
+	// Token: 0x060010AB RID: 4267 RVA: 0x0000F42D File Offset: 0x0000D62D
+	private IEnumerator DoEndGameSequence()
+	{
+		this.m_RoundTrisParent.gameObject.SetActive(false);
+		this.configureShipBtn.SetActive(false);
+		this.mStoreBtn.SetActive(false);
+		this.m_UpsellButtonRoot.SetActive(false);
+		NGUIManager.ActivateCodeEvent("DeathScreen_Left_Activate");
+		this.UpdateRoundStatsScreen(this.Game());
+		base.StartCoroutine("DoStatsLabelUpdates");
+		yield return new WaitForSeconds(1f);
+		Player player = this.ThePlayer();
+		NGUIManager.ActivateCodeEvent("DeathScreen_Right_Activate");
+		this.nDeathTipIndex++;
+		SaveGame.SetInt("death_tip_index", this.nDeathTipIndex);
+		if (RaceTheSunHUD.Instance())
+		{
+			yield return base.StartCoroutine(this.DoObjectivesHint());
+		}
+		if (player)
+		{
+			int startLevel = player.Stats().Level;
+			player.StatsLogic().EndRoundFixObjectives(player.Stats());
+			yield return base.StartCoroutine(this.objectivesPanel.DoCompleteObjectives());
+			this.objectivesPanel.DoSwapObjectives();
+			yield return base.StartCoroutine(this.WaitForTriCountUp());
+			int num = player.Stats().Level;
+			player.StatsLogic().SaveToDisk(player.Stats(), true);
+			if (num > 1)
+			{
+				yield return base.StartCoroutine(this.DoStoreHint());
+			}
+			if (num >= 5 && startLevel < 5)
+			{
+				yield return base.StartCoroutine(this.DoAssignAbilitiesHint());
+			}
+			if (num > 2)
+			{
+				yield return base.StartCoroutine(this.DoDailyChallengeHint());
+			}
+			this.objectivesPanel.UpdateSelectedAbilities(player);
+		}
+		else
+		{
+			this.configureShipBtn.SetActive(true);
+			this.SetRankLabelText("Current Rank: #9", false);
+		}
+		bool flag = SaveGame.GetInt("WarnedLowFPS", 0) != 0;
+		int @int = SaveGame.GetInt("Quality", 0);
+		if (player && player.roundStats.m_MeasuredFramerate < 45f && @int == 0 && !flag)
+		{
+			NGUIManager.Instance().Dialog("Low Framerate", "We've detected a low framerate.\n\nEnable Optimized Mode (recommended)?\n\nNote: You can change this setting on the options screen any time.", DialogType.YES_NO, new GenericDialogMessage(GameState.Instance().OnClickOKLowQuality), null, new GenericDialogMessage(GameState.Instance().OnDeclineLowQuality));
+			CylelinAnalytics.SendEvent("show_low_quality_dialog");
+			flag = true;
+			SaveGame.SetInt("WarnedLowFPS", 1);
+		}
+		this.mStoreBtn.SetActive(true);
+		this.ActivatePlayAgainBtn();
+		this.objectivesPanel.UpdateConfigureShipBtnVis();
+		this.m_UpsellButtonRoot.SetActive(true);
+		this.m_UpsellButtonRoot.SendMessage("OnClick");
+		yield break;
+	}
+	public void ActivatePlayAgainBtn()
+	{
+		NGUIManager.ActivateCodeEvent("DeathScreen_RestartBtn_Activate");
+		UIEventListener.Get(this.retryBtn).onClick = new UIEventListener.VoidDelegate(onClickGameOver_PlayAgain);
+		GameObject gameObject = GameObject.Find("PlayAgainBtn");
+		if (gameObject)
+		{
+			UIEventListener.Get(gameObject).onClick = new UIEventListener.VoidDelegate(onClickGameOver_PlayAgain);
+			this.showPlayAgain = true;
+			if (!this.showingPlayerScreen && !NGUIManager.isShowingHighlight)
+			{
+				NGUIManager.SetSelectedObject(gameObject);
+			}
+		}
+		if (this.Game())
+		{
+			this.UpdateLeaderboardBTN();
+		}
+		UIEventListener.Get(GameObject.Find("HomeBtn")).onClick = new UIEventListener.VoidDelegate(this.onClick_Main);
+		UIEventListener.Get(this.controlsToggleButton).onClick = new UIEventListener.VoidDelegate(this.onClickGameOver_ControlsToggle);
+		this.UpdateControlsToggleLabel();
+		if (GameState.IsVRMode())
+		{
+			this.controlsToggleButton.SetActive(true);
+		}
+		if (IAPManager.IsLimitedDemo())
+		{
+			this.resetBtnLabel.text = GameState.Instance().mDemoLives.ToString();
+		}
+	}
+	public override GameObject GetDefaultSelectedButton()
+	{
+        if (this.showPlayAgain)
+        {
+            return this.playAgainBtn;
+        }
+		return null;
+	}
+
+	// Token: 0x04000BEE RID: 3054
+	private int nDeathTipIndex;
+
+	// Token: 0x04000BEF RID: 3055
+	public NGUIScreen_ObjectivesPanel objectivesPanel;
+
+	// Token: 0x04000BF0 RID: 3056
+	public UILabel scoreLabel;
+
+	// Token: 0x04000BF1 RID: 3057
+	private bool initialized;
+
+	// Token: 0x04000BF2 RID: 3058
+	private bool gotNewHighScore;
+
+	// Token: 0x04000BF3 RID: 3059
+	private bool showingPlayerScreen;
+
+	// Token: 0x04000BF4 RID: 3060
+	private bool showedObjectivesHint;
+
+	// Token: 0x04000BF5 RID: 3061
+	public bool submittedScore;
+
+	// Token: 0x04000BF6 RID: 3062
+	public bool shouldCalculateRank;
+
+	// Token: 0x04000BF7 RID: 3063
+	public GameObject configureShipBtn;
+
+	// Token: 0x04000BF8 RID: 3064
+	public GameObject mStoreBtn;
+
+	// Token: 0x04000BF9 RID: 3065
+	public GameObject playAgainBtn;
+
+	// Token: 0x04000BFA RID: 3066
+	public GameObject retryBtn;
+
+	// Token: 0x04000BFB RID: 3067
+	public GameObject leaderboardBtn;
+
+	// Token: 0x04000BFC RID: 3068
+	public GameObject shareBtn;
+
+	// Token: 0x04000BFD RID: 3069
+	public GameObject m_UpsellButtonRoot;
+
+	// Token: 0x04000BFF RID: 3071
+	public AudioClip m_TriCountUpSound;
+
+	// Token: 0x04000C00 RID: 3072
+	public float m_TriCountUpSoundDelay = 0.05f;
+
+	// Token: 0x04000C01 RID: 3073
+	public int m_TriCountUpCurrentValue;
+
+	// Token: 0x04000C02 RID: 3074
+	public Transform m_RoundTrisParent;
+
+	// Token: 0x04000C03 RID: 3075
+	public UILabel m_RoundTrisCounter;
+
+	// Token: 0x04000C04 RID: 3076
+	public UILabel m_ExtraTrisLabelTemplate;
+
+	// Token: 0x04000C05 RID: 3077
+	private string[] m_DailyRewardEmoticons = new string[]
+	{
+		"daily_emoticon00",
+		"daily_emoticon01",
+		"daily_emoticon02"
+	};
+
+	// Token: 0x04000C06 RID: 3078
+	public UILabel rankLabel;
+
+	// Token: 0x04000C07 RID: 3079
+	public UILabel countdownLabel;
+
+	// Token: 0x04000C08 RID: 3080
+	public UILabel endGameRunStatsLabel;
+
+	// Token: 0x04000C09 RID: 3081
+	public UILabel endGameEpitaph;
+
+	// Token: 0x04000C0C RID: 3084
+	public UILabel totalTris;
+
+	// Token: 0x04000C0D RID: 3085
+	public Transform dailyChallengeFocus;
+
+	// Token: 0x04000C0E RID: 3086
+	public UILabel highscoreBanner;
+
+	// Token: 0x04000C0F RID: 3087
+	public GameObject controlsToggleButton;
+
+	// Token: 0x04000C10 RID: 3088
+	public UILabel controlsToggleLabel;
+
+	// Token: 0x04000C11 RID: 3089
+	public UILabel resetBtnLabel;
+
+	// Token: 0x04000C12 RID: 3090
+	public GameObject resetImage;
+
+	// Token: 0x04000C13 RID: 3091
+	public GameObject fullVersionBtn;
+
+	// Token: 0x04000C14 RID: 3092
+	public UILabel fullVersionLabel;
+
+	// Token: 0x04000C15 RID: 3093
+	private bool showPlayAgain;
+
+	// Token: 0x04000C16 RID: 3094
+	private string[] endGameStats;
+
+	// Token: 0x04000C17 RID: 3095
+	private int endGameStatsIndex;
+
+	// Token: 0x04000C18 RID: 3096
+	private string[] specialOfferText;
+
+	// Token: 0x04000C19 RID: 3097
+	private int offerIndex;
+
+	// Token: 0x04000C1A RID: 3098
+	private bool m_CountingTris;
+
+	// Token: 0x04000C1B RID: 3099
+	private CurrentGameState lastGameState = CurrentGameState.GS_Unititialized;
+}
