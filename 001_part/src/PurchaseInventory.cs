@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+namespace ProtobufPurchaseInventory;
+
 [ProtoBuf.ProtoContract]
 public class PurchaseInventory : ProtoBuf.IExtensible
 {

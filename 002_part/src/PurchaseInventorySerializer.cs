@@ -168,12 +168,12 @@ public sealed class PurchaseInventorySerializer : TypeModel
 		return Array.IndexOf<Type>(PurchaseInventorySerializer.knownTypes, type);
 	}
 
-	protected internal override bool SerializeDateTimeKind()
+	protected override bool SerializeDateTimeKind()
 	{
 		return false;
 	}
 
-	protected internal override void Serialize(int key, object value, ProtoWriter writer)
+	protected override void Serialize(int key, object value, ProtoWriter writer)
 	{
 		if (key != 0)
 		{
@@ -182,7 +182,7 @@ public sealed class PurchaseInventorySerializer : TypeModel
 		PurchaseInventorySerializer.Write((PurchaseInventory)value, writer);
 	}
 
-	protected internal override object Deserialize(int key, object value, ProtoReader source)
+	protected override object Deserialize(int key, object value, ProtoReader source)
 	{
 		if (key != 0)
 		{

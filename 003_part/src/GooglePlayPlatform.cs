@@ -11,11 +11,7 @@ using UnityEngine.Purchasing.Security;
 using GooglePlayGames.BasicApi.SavedGame;
 using GooglePlayGames.BasicApi;
 using System.Xml.Serialization;
-using PurchaseValidation;
 using System.Numerics;
-using Torpedo;
-using Extensions;
-using static UnityEngine.UI.GridLayoutGroup;
 
 public class GooglePlayPlatform : MonoBehaviour, IPlatform
 {
