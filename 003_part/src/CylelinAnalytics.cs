@@ -215,7 +215,7 @@ public class CylelinAnalytics : MonoBehaviour
 
     public static void ResetPlaytime()
     {
-        SaveGame.SetInt("playtime", 0);
+        SaveGame.SetInt("playtimeSeconds", 0);
         CylelinAnalytics.playtimeSeconds = 0;
         startPlayTime = Time.time;
     }

@@ -601,7 +601,7 @@ public class GameEventEditor : ScriptableObject
     /// The material may be missing from the library, which gives a null texture. The pick result is
     /// delivered through OnMaterialChanged on optionalCallbackObj.
     /// </summary>
-    public static void DoGUIMaterial(string title, ref MaterialRef materialRef, Component optionalCallbackObj = null)
+    public static void DoGUIMaterial(string title, ref MaterialRef materialRef, UnityEngine.Component optionalCallbackObj = null)
     {
         GUILayout.BeginHorizontal();
 

@@ -205,7 +205,7 @@ public class GooglePlayPlatform : MonoBehaviour, IPlatform
 
     private void OnApplicationPause(bool pause)
     {
-        
+        if (!pause) CheckCloudSaveResync();
     }
 
     public bool VisitUGCItemHomepage(WorldInfo info)
@@ -1058,7 +1058,7 @@ public class GooglePlayPlatform : MonoBehaviour, IPlatform
         return;
     }
 
-    static private string FULLVERSION_PRODUCTID = "racethesun_full_game";
+    static internal string FULLVERSION_PRODUCTID = "racethesun_full_game";
     static private string TESTING_ID = "testing_full_unlock";
     private System.Action<bool, string> mFullGamePurchaseCompleteCallback;
     private string m_LastTransactionID;

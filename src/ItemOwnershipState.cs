@@ -1,0 +1,1 @@
+public enum ItemOwnershipState { NotOwned, Owned, Included }

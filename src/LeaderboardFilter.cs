@@ -1,0 +1,1 @@
+public enum LeaderboardFilter { Global, Friends }

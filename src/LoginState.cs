@@ -1,0 +1,1 @@
+public enum LoginState { LoggedOut, WaitingResponse, LoggedIn }

@@ -1,0 +1,3 @@
+// Answers of Platform.GetServerInfo.
+public delegate void OnServerInfoFetched(CurrentServerInfo info);
+public delegate void OnServerInfoFailedDelegate(string reason);

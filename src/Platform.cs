@@ -1,0 +1,39 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+// The game's static face over the platform that GooglePlayPlatform.Init sets.
+public static class Platform
+{
+    private static IPlatform mPlatform;
+
+    public static void SetPlatform(IPlatform platform) { mPlatform = platform; }
+    public static bool IsInitialized() { return mPlatform.IsInitialized(); }
+    public static bool? IsSignedIn() { return mPlatform.IsSignedIn(); }
+    public static string GetStatusMessage() { return mPlatform.GetStatusMessage(); }
+    public static bool SupportsLatestNews() { return mPlatform.SupportsLatestNews(); }
+    public static void OnProfileClicked(GameObject gobj) { mPlatform.OnProfileClicked(gobj); }
+    public static bool SetStat(string statName, int stat, bool unlockAchievement) { return mPlatform.SetStat(statName, stat, unlockAchievement); }
+    public static void StatsPostLoad(PlayerCurrentStats stats) { mPlatform.StatsPostLoad(stats); }
+
+    public static IEnumerator SubmitScore(WorldInfo forWorld, long theScore, System.Action OnCompleteSubmit, System.Action<int> OnCalculatedRank, System.Action<string> OnFail)
+    {
+        return mPlatform.SubmitScore(forWorld, theScore, OnCompleteSubmit, OnCalculatedRank, OnFail);
+    }
+
+    public static IEnumerator GetRank(WorldInfo info, LeaderboardType type, System.Action<int, long> OnComplete) { return mPlatform.GetRank(info, type, OnComplete); }
+    public static IEnumerator GetServerInfo(OnServerInfoFetched infoFetched, OnServerInfoFailedDelegate failed) { return mPlatform.GetServerInfo(infoFetched, failed); }
+    public static IEnumerator DoSaveLocal(Dictionary<string, object> data, System.Action onComplete) { return mPlatform.DoSaveLocal(data, onComplete); }
+    public static IEnumerator DoLoadLocal(System.Action<SaveGame.SaveKeyValue[]> onComplete) { return mPlatform.DoLoadLocal(onComplete); }
+
+    public static IEnumerator DoSaveOnline(Dictionary<string, object> data, bool forceLocalVersion, System.Action onComplete, System.Action<string> onFailed)
+    {
+        return mPlatform.DoSaveOnline(data, forceLocalVersion, onComplete, onFailed);
+    }
+
+    public static IEnumerator DoLoadOnline(System.Action<SaveGame.SaveKeyValue[]> onComplete, System.Action<string> onFailed) { return mPlatform.DoLoadOnline(onComplete, onFailed); }
+    public static void DownloadUGCWorldInfos(WorldBrowseMode mode, System.Action<WorldInfo> onWorldInfoFetched) { mPlatform.DownloadUGCWorldInfos(mode, onWorldInfoFetched); }
+    public static IEnumerator PrecacheWorldInfoDetails(WorldInfo info, System.Action<WorldInfo> onComplete = null) { return mPlatform.PrecacheWorldInfoDetails(info, onComplete); }
+    public static List<Hashtable> GetButtonDataForWorldInfo(WorldInfo selectedWorld, WorldBrowseMode screenMode) { return mPlatform.GetButtonDataForWorldInfo(selectedWorld, screenMode); }
+    public static string GetWorldPlayedSaveKey(WorldInfo info) { return mPlatform.GetWorldPlayedSaveKey(info); }
+}

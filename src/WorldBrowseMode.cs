@@ -1,0 +1,1 @@
+public enum WorldBrowseMode { Menu, Published, Subscribed, LevelEditor, UserWorlds }
