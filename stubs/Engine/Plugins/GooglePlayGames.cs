@@ -198,7 +198,8 @@ namespace GooglePlayGames
                 Metadata game = Meta(filename, true);
                 SavedGameRequestStatus status = Check("open saved game " + filename, game);
                 if (status == SavedGameRequestStatus.Success) Debug.Log("[PlayGames] open saved game " + filename);
-                completedCallback(status, status == SavedGameRequestStatus.Success ? game : null);
+                // The plug-in answers on a later frame, as the real service does.
+                EngineHost.Later(() => completedCallback(status, status == SavedGameRequestStatus.Success ? game : null));
             }
 
             public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
