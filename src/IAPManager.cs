@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class IAPManager : IStoreListener
 {
     public static readonly string FULLVERSION_PRODUCTID = GooglePlayPlatform.FULLVERSION_PRODUCTID;
-    public const string TRIDOUBLER_PRODUCTID = "racethesun_tri_doubler";
+    public const string TRIDOUBLER_PRODUCTID = "tri_doubler";
     public const string FULLVERSION_REWARD = "FullVersionReward";
     private const string PURCHASED_PREFIX = "Purchased_";
     private const string FALLBACK_PRICE = "N/A";

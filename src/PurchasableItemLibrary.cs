@@ -20,7 +20,7 @@ public class PurchasableItemLibrary
     {
         new IAPDefinition { m_IAPID = IAPManager.FULLVERSION_PRODUCTID, m_DisplayName = "Full Version", m_Description = "Unlimited lives and a bonus of 500 tris",
             m_Icon = "icon_fullgame", m_Type = IAPType.FULL_GAME, m_TriReward = 500, m_livesReward = GameState.LIVES },
-        new IAPDefinition { m_IAPID = "racethesun_tri_pack", m_DisplayName = "Tri Pack", m_Description = "1,000 tris",
+        new IAPDefinition { m_IAPID = "tri_pack", m_DisplayName = "Tri Pack", m_Description = "1,000 tris",
             m_Icon = "icon_tripack", m_Type = IAPType.CONSUMABLE, m_TriReward = 1000 },
         new IAPDefinition { m_IAPID = IAPManager.TRIDOUBLER_PRODUCTID, m_DisplayName = "Tri Doubler", m_Description = "Doubles the tris of every round",
             m_Icon = "icon_tridoubler", m_Type = IAPType.NON_CONSUMABLE },
