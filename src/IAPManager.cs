@@ -101,7 +101,7 @@ public class IAPManager : IStoreListener
     {
         if (!IsStoreReady())
         {
-            callback(false, "Store not loaded", id);
+            LoadAppStore((ok, error) => { if (ok) InitiateProductPurchase(id, callback); else callback(false, error, id); });
             return;
         }
         mPurchaseCallback = callback;
