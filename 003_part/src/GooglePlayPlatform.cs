@@ -84,6 +84,7 @@ public class GooglePlayPlatform : MonoBehaviour, IPlatform
         signedIn = false;
 
         bool signInSuccess = false;
+        Social.localUser.Authenticate((bool success) => { signInSuccess = success; });
 
         signedIn = signInSuccess;
         InitializeAchievementRefs();

@@ -88,7 +88,7 @@ public class SaveAndPlatformTests
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
-    public void GameOver_SubmitsScoreAndShowsRank_WhenWorldHasLeaderboards(bool leaderboards)
+    public void GameOver_SubmitsScoreShowsRankAndLeaderboard_WhenWorldHasLeaderboards(bool leaderboards)
     {
         GameHost h = GameHost.Start(TestData.NewDir());
         h.Game.mAllGameTypes.ForEach(w => w.hasLeaderboards = leaderboards);
@@ -97,6 +97,8 @@ public class SaveAndPlatformTests
         h.Wait(2);
         Assert.Equal(leaderboards, h.Output.ToString().Contains("[PlayGames] score " + h.Game.mPlayer.Score() + " on CgkI0u3lg7kQEAIQGw"));
         Assert.Equal(leaderboards, h.Show().Contains("rankLabel: Daily Rank: 1"));
+        Assert.Equal(leaderboards, h.Tap("leaderboardBtn"));
+        Assert.Equal(leaderboards, h.Output.ToString().Contains("[PlayGames] leaderboard UI CgkI0u3lg7kQEAIQGw"));
     }
 
     [Fact]

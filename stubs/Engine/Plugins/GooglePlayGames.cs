@@ -117,6 +117,13 @@ namespace GooglePlayGames
         {
             internal string signedOutIn;
             public bool authenticated { get { return signedOutIn != Application.persistentDataPath; } }
+            // The device's user signs in (again) with the device's account.
+            public void Authenticate(Action<bool> callback)
+            {
+                signedOutIn = null;
+                Debug.Log("[PlayGames] signed in as " + userName);
+                callback(true);
+            }
             public string id { get { return "device-user"; } }
             public string userName { get { return "Player"; } }
         }

@@ -10,6 +10,7 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         bool authenticated { get; }
+        void Authenticate(System.Action<bool> callback);
         string id { get; }
         string userName { get; }
     }
