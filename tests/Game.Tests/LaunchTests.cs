@@ -156,4 +156,14 @@ public class LaunchTests
         GameHost.Start(dir).Wait(1);
         Assert.True(NGUIManager.Instance().screen_Launch.privacyScreen.activeInHierarchy);
     }
+
+    [Fact]
+    public void LoginChangeReachesTheLaunchScreensStatusLine()
+    {
+        GameHost h = Started();
+        NGUIManager.Instance().screen_Launch.statusLabel.text = "";
+        CylelinUser.Instance().AttemptLogin(true);
+        h.Wait(0.1f);
+        Assert.Equal(" Version:1.4(build 42)", NGUIManager.Instance().screen_Launch.statusLabel.text);
+    }
 }

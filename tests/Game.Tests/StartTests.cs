@@ -14,6 +14,7 @@ public class StartTests
             Assert.Contains(": " + text + "\n", shown.Replace("\r", ""));
         }
         Assert.Contains("Version:1.4(build 42)", shown);
+        Assert.False(NGUIManager.Instance().screen_Launch.newsRootObj.activeSelf); // no news on this platform
 
         Assert.True(host.Tap("Accept"));
         host = GameHost.Start(dir);
