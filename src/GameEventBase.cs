@@ -97,26 +97,5 @@ public class GameEventBase
 
             f.SetValue(this, v);
         }
-
-        OnGUI_Conditions();
-    }
-
-    void OnGUI_Conditions()
-    {
-        int combine = (int)conditions.combineType;
-        GameEventEditor.DoGUIEnum("Conditions", ref combine, typeof(CombineType));
-        conditions.combineType = (CombineType)combine;
-
-        foreach (GameEventCondition c in conditions.conditions)
-        {
-            GameEventEditor.DoGUIString("Variable", ref c.variableName);
-            int compare = (int)c.compareType;
-            GameEventEditor.DoGUIEnum("Compare", ref compare, typeof(CompareType));
-            c.compareType = (CompareType)compare;
-            GameEventEditor.DoGUIFloat("Value", ref c.numberValue, c);
-        }
-
-        if (GUILayout.Button("Add Condition"))
-            conditions.conditions.Add(new GameEventCondition());
     }
 }

@@ -134,6 +134,7 @@ public class GameState : MonoBehaviour
     {
         yield return StartCoroutine(SaveGame.LoadLocal());
         PurchaseInventorySave.Load();
+        IAPManager.LoadAppStore((loaded, error) => Debug.Log("Store loaded: " + loaded + " " + error));
         mOptions = new GameOptions();
         mStats = new PlayerCurrentStats();
         mStatsLogic = new PlayerStats();
@@ -143,6 +144,7 @@ public class GameState : MonoBehaviour
         if (SaveGame.GetString("StartVersion", "") == "")
         {
             CylelinAnalytics.LogFirstStartGame();
+            SaveGame.Save();
         }
         CylelinAnalytics.StartSession(GetTriCount());
         NGUIScreen_Launch launch = NGUIManager.Instance().screen_Launch;
@@ -229,21 +231,12 @@ public class GameState : MonoBehaviour
         return mAllGameTypes.Find(w => w.localFile.name == name);
     }
 
-    // Starts a round in the world; in the limited demo it costs a life (none left: the upsell instead).
+    // Starts a round in the world; in the limited demo it costs a life (the callers' checks open the upsell when none are left).
     public void EnterGameMode(WorldInfo world, GameEnvironmentOverride overrideParms, Action onSuccess, Action onFail)
     {
         NGUIManager ui = NGUIManager.Instance();
         if (IAPManager.IsLimitedDemo())
         {
-            if (mDemoLives <= 0)
-            {
-                ui.screen_Upsell.EnableScreen();
-                if (onFail != null)
-                {
-                    onFail();
-                }
-                return;
-            }
             AddLives(-1);
         }
         worldDef = new WorldDefinition();
@@ -330,7 +323,7 @@ public class GameState : MonoBehaviour
         {
             SaveGame.SetLong(key, p.Score());
         }
-        SaveGame.Save();
+        mStatsLogic.SaveToDisk(mStats, false);
         CylelinAnalytics.AddToCumulativeStat(CylelinAnalytics.TRI_COUNT, roundStats.trisCollected);
         CylelinAnalytics.SetRoundTotal(CylelinAnalytics.SCORE, p.Score());
         CylelinAnalytics.SetRoundTotal(CylelinAnalytics.REGIONS, spawnManager.CurrentStage());

@@ -17,8 +17,6 @@ public interface IPlatform
     IEnumerator GetServerInfo(OnServerInfoFetched infoFetched, OnServerInfoFailedDelegate failed);
     IEnumerator DoSaveLocal(Dictionary<string, object> data, System.Action onComplete);
     IEnumerator DoLoadLocal(System.Action<SaveGame.SaveKeyValue[]> onComplete);
-    IEnumerator DoSaveOnline(Dictionary<string, object> data, bool forceLocalVersion, System.Action onComplete, System.Action<string> onFailed);
-    IEnumerator DoLoadOnline(System.Action<SaveGame.SaveKeyValue[]> onComplete, System.Action<string> onFailed);
     void DownloadUGCWorldInfos(WorldBrowseMode mode, System.Action<WorldInfo> onWorldInfoFetched);
     IEnumerator PrecacheWorldInfoDetails(WorldInfo info, System.Action<WorldInfo> onComplete = null);
     List<Hashtable> GetButtonDataForWorldInfo(WorldInfo selectedWorld, WorldBrowseMode screenMode);

@@ -3,7 +3,4 @@
 /// </summary>
 public class ModWorldData : ParseClass
 {
-    public string name;
-    public string author;
-    public float rating;
 }

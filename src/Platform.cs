@@ -26,12 +26,7 @@ public static class Platform
     public static IEnumerator DoSaveLocal(Dictionary<string, object> data, System.Action onComplete) { return mPlatform.DoSaveLocal(data, onComplete); }
     public static IEnumerator DoLoadLocal(System.Action<SaveGame.SaveKeyValue[]> onComplete) { return mPlatform.DoLoadLocal(onComplete); }
 
-    public static IEnumerator DoSaveOnline(Dictionary<string, object> data, bool forceLocalVersion, System.Action onComplete, System.Action<string> onFailed)
-    {
-        return mPlatform.DoSaveOnline(data, forceLocalVersion, onComplete, onFailed);
-    }
 
-    public static IEnumerator DoLoadOnline(System.Action<SaveGame.SaveKeyValue[]> onComplete, System.Action<string> onFailed) { return mPlatform.DoLoadOnline(onComplete, onFailed); }
     public static void DownloadUGCWorldInfos(WorldBrowseMode mode, System.Action<WorldInfo> onWorldInfoFetched) { mPlatform.DownloadUGCWorldInfos(mode, onWorldInfoFetched); }
     public static IEnumerator PrecacheWorldInfoDetails(WorldInfo info, System.Action<WorldInfo> onComplete = null) { return mPlatform.PrecacheWorldInfoDetails(info, onComplete); }
     public static List<Hashtable> GetButtonDataForWorldInfo(WorldInfo selectedWorld, WorldBrowseMode screenMode) { return mPlatform.GetButtonDataForWorldInfo(selectedWorld, screenMode); }

@@ -18,18 +18,7 @@ public class WorldEditor : MonoBehaviour
 
     public void DoMaterialPick(Component callbackObj, string message, MaterialRef current)
     {
-        // The pick is the library material after the current one (the current one when the library has none).
-        MaterialRefSerialized[] all = GameState.Instance().mAssetLibrary.mMaterials;
-        MaterialRef pick = current;
-
-        if (all.Length > 0)
-        {
-            int i = System.Array.FindIndex(all, m => m.id == current.id);
-            pick = new MaterialRef();
-            pick.id = all[(i + 1) % all.Length].id;
-        }
-
         if (callbackObj)
-            callbackObj.SendMessage(message, pick);
+            callbackObj.SendMessage(message, current);
     }
 }

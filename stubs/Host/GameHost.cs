@@ -44,6 +44,7 @@ public class GameHost
     {
         EngineHost.SetKey(key, true);
         EngineHost.Run(seconds);
+        EngineHost.Frame(); // still down on the frame where S seconds have passed
         EngineHost.SetKey(key, false);
         EngineHost.Frame();
     }
@@ -51,7 +52,7 @@ public class GameHost
     /// <summary>An NGUI press and click on the active object named X, or else the active one whose label reads X.</summary>
     public bool Tap(string target)
     {
-        GameObject go = GameObject.Find(target);
+        GameObject go = Order(UnityEngine.Object.FindObjectsOfType<Transform>()).FirstOrDefault(t => t.name == target)?.gameObject;
         if (!go)
         {
             UILabel label = ActiveLabels().FirstOrDefault(l => l.text == target);
@@ -124,7 +125,7 @@ public class GameHost
     public void Notification(int id)
     {
         EngineHost.SetFocus(false);
-        EngineHost.SetLaunchIntent(id, ((NotificationManager.NotificationID)id).ToString());
+        EngineHost.SetLaunchIntent(id, LocalNotification.ScheduledTitle(id));
         Focus(true);
     }
 
@@ -137,7 +138,20 @@ public class GameHost
             return true;
         }
         string arg = parts.Length > 1 ? parts[1].Trim() : "";
-        switch (parts[0])
+        try
+        {
+            Run(parts[0], arg, line);
+        }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+        {
+            Console.WriteLine("[host] bad command: " + line);
+        }
+        return parts[0] != "quit" && !EngineHost.QuitRequested;
+    }
+
+    void Run(string command, string arg, string line)
+    {
+        switch (command)
         {
             case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
             case "tap": Tap(arg); break;
@@ -151,10 +165,9 @@ public class GameHost
             case "focus": Focus(arg == "on"); break;
             case "net": Net(arg == "on"); break;
             case "notification": Notification(int.Parse(arg)); break;
-            case "quit": return false;
+            case "quit": break;
             default: Console.WriteLine("[host] unknown command: " + line); break;
         }
-        return !EngineHost.QuitRequested;
     }
 
     IEnumerable<UILabel> ActiveLabels()

@@ -19,7 +19,7 @@ public static class SubscribeServer
     public static void EnsureRunning()
     {
         string hosts = Environment.GetEnvironmentVariable("STANDIN_HOSTS") ?? "";
-        if (listener != null || hosts.Contains("studio.example="))
+        if (listener != null || (";" + hosts).Contains(";studio.example="))
         {
             return;
         }

@@ -78,7 +78,8 @@ public class ComponentTests
         Assert.True(vecChanged);
         Assert.Equal(new[] { 0f, 0f, 0f }, new[] { v.x, v.y, v.z }); // one bad axis zeroes all three
         Assert.Equal(new[] { "TextField:2x", "TextField:5y", "TextField:1", "TextField:2z", "TextField:3" },
-            IMGUIHost.Controls.Where(c => c.StartsWith("TextField")));    }
+            IMGUIHost.Controls.Where(c => c.StartsWith("TextField")));
+    }
 
     [Fact]
     public void ColorPicker_AppliesLiveUntilOk()
@@ -310,7 +311,8 @@ public class ComponentTests
         GameState game = GameState.Instance();
         Assert.Equal(CurrentGameState.GS_Playing, game.mCurrentState);
         Assert.Equal("Apocalypse", game.currentMasterWorldInfo.displayName);
-        Assert.False(worlds.gameObject.activeSelf);    }
+        Assert.False(worlds.gameObject.activeSelf);
+    }
 
     [Fact]
     public void VRControls_NoHeadset_ToggleCyclesAndSaves()

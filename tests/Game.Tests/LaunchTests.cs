@@ -33,7 +33,7 @@ public class LaunchTests
         cInput.SetKey("Left", KeyCode.J, KeyCode.None);
         h.Hold(KeyCode.C, 2);
         Assert.False(NGUIManager.Instance().DialogIsActive());
-        h.Hold(KeyCode.C, 3.2f);
+        h.Hold(KeyCode.C, 3);
         Assert.Contains("Input bindings have been reset", NGUIManager.Instance().screen_Dialog.msg.text);
         EngineHost.SetKey(KeyCode.LeftArrow, true);
         EngineHost.Frame();

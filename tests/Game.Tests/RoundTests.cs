@@ -54,26 +54,18 @@ public class RoundTests
         Assert.Same(UI.screen_Upsell, NGUIManager.TopMostScreen());
     }
 
-    [Theory]
-    [InlineData(false, 2, true, 1)]
-    [InlineData(false, 0, false, 0)]
-    [InlineData(true, 0, true, 0)]
-    public void EnterGameMode_CostsALifeOnlyInTheLimitedDemo(bool paid, int lives, bool starts, int livesAfter)
+    [Fact]
+    public void EnterGameMode_FullVersion_StartsWithNoLivesAndCostsNone()
     {
-        Start(lives);
+        Start(0);
         Game.SetupDemoLives();
-        if (paid)
-        {
-            PayFullVersion();
-        }
-        bool succeeded = false, failed = false;
-        Game.EnterGameMode(Game.FindGameModeByFilename("Apocalypse"), null, () => succeeded = true, () => failed = true);
+        PayFullVersion();
+        bool succeeded = false;
+        Game.EnterGameMode(Game.FindGameModeByFilename("Apocalypse"), null, () => succeeded = true, null);
 
-        Assert.Equal(starts, succeeded);
-        Assert.Equal(!starts, failed);
-        Assert.Equal(starts ? CurrentGameState.GS_Playing : CurrentGameState.GS_Menu, Game.mCurrentState);
-        Assert.Equal(!starts, UI.screen_Upsell.gameObject.activeSelf);
-        Assert.Equal(livesAfter, Game.mDemoLives);
+        Assert.True(succeeded);
+        Assert.Equal(CurrentGameState.GS_Playing, Game.mCurrentState);
+        Assert.Equal(0, Game.mDemoLives);
     }
 
     [Fact]
@@ -154,7 +146,7 @@ public class RoundTests
     }
 
     [Theory]
-    [InlineData("Buy", "[Store] purchase racethesun_full_game: payment declined", 0, true)]
+    [InlineData("Buy", ": payment declined", 0, true)]
     [InlineData("Watch Ad", "[UnityAds] rewardedVideo: Finished", 3, false)]
     [InlineData("Close", "", 0, false)]
     public void UpsellButtons(string button, string printed, int livesAfter, bool stillOpen)

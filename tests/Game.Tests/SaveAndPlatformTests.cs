@@ -9,7 +9,8 @@ using NID = NotificationManager.NotificationID;
 
 public class SaveAndPlatformTests
 {
-    const string CloudSave = "/playgames/saves/RaceTheSunProgress";
+    // The game's saved-game name (GooglePlayPlatform.SAVE_NAME) in the Play Games stand-in's folder.
+    static readonly string CloudSave = "/playgames/saves/" + typeof(GooglePlayPlatform).GetField("SAVE_NAME", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetRawConstantValue();
 
     static string Describe(Dictionary<string, object> keys)
     {

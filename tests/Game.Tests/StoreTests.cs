@@ -10,7 +10,7 @@ using Xunit;
 // Issue 5: the store, purchases (declined by the store; paid only by a test), the inventory file, ads.
 public class StoreTests
 {
-    const string FullVersionDeclined = "[Store] purchase racethesun_full_game: payment declined";
+    static readonly string FullVersionDeclined = "[Store] purchase " + IAPManager.FULLVERSION_PRODUCTID + ": payment declined";
 
     static GameState Game => GameState.Instance();
     static NGUIManager UI => NGUIManager.Instance();
@@ -63,10 +63,11 @@ public class StoreTests
     }
 
     [Theory]
-    [InlineData(true, FullVersionDeclined)]
-    [InlineData(false, "Store could not be loaded, please check your internet connection.")]
+    [InlineData(true, null)]
+    [InlineData(false, "Internet is not available.")]
     public void GameOverFullVersion_Unpaid_NothingUnlocked(bool online, string said)
     {
+        said = said ?? FullVersionDeclined;
         GameHost h = GameHost.Start(TestData.NewDir());
         Assert.True(h.Tap("PLAY"));
         h.Hold(KeyCode.LeftArrow, 10);

@@ -55,7 +55,9 @@ namespace GoogleMobileAds.Api
             mLoaded = false;
             if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
             if (OnAdStarted != null) OnAdStarted(this, EventArgs.Empty);
-            if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "reward", Amount = 1 });
+            bool watched = Application.internetReachability != NetworkReachability.NotReachable;
+            if (!watched) Debug.Log("[GoogleMobileAds] the video cannot play: no network");
+            if (watched && OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "reward", Amount = 1 });
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
         }
     }

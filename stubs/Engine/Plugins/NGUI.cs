@@ -104,7 +104,10 @@ public class UICamera : MonoBehaviour
     public static void Notify(GameObject go, string funcName, object obj)
     {
         if (go != null && go.activeInHierarchy)
+        {
+            Debug.Log("[NGUI] " + go.name + " " + funcName + (obj != null ? "(" + obj + ")" : ""));
             go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+        }
     }
 }
 

@@ -9,26 +9,24 @@ namespace UnityEngine
     public class AndroidJavaObject
     {
         static AndroidJavaObject mIntent;
-        static int mIntentId = -1;
-        static string mIntentTitle;
+        static int mIntentSerial = -1;
 
         string mKind;
         Dictionary<string, object> mExtras;
 
         internal AndroidJavaObject(string kind, Dictionary<string, object> extras = null) { mKind = kind; mExtras = extras; }
 
-        // The same intent until EngineHost sets another launch notification.
+        // The same intent until EngineHost sets another launch.
         static AndroidJavaObject Intent()
         {
-            if (mIntent == null || mIntentId != EngineHost.LaunchNotificationId || mIntentTitle != EngineHost.LaunchNotificationTitle)
+            if (mIntent == null || mIntentSerial != EngineHost.LaunchSerial)
             {
-                mIntentId = EngineHost.LaunchNotificationId;
-                mIntentTitle = EngineHost.LaunchNotificationTitle;
+                mIntentSerial = EngineHost.LaunchSerial;
                 var extras = new Dictionary<string, object>();
-                if (mIntentId != -1)
+                if (EngineHost.LaunchNotificationId != -1)
                 {
-                    extras["NotificationId"] = mIntentId;
-                    extras["title"] = mIntentTitle;
+                    extras["NotificationId"] = EngineHost.LaunchNotificationId;
+                    extras["title"] = EngineHost.LaunchNotificationTitle;
                 }
                 mIntent = new AndroidJavaObject("Intent", extras);
             }

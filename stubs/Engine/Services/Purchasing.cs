@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable, NonConsumable }
     public enum PurchaseProcessingResult { Complete, Pending }
     public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
@@ -22,8 +22,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(string productId);
-        void InitiatePurchase(Product product);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IExtensionProvider { }
@@ -56,14 +54,9 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
-        public string localizedPriceString, localizedTitle, localizedDescription, isoCurrencyCode;
-        public decimal localizedPrice;
+        public string localizedPriceString;
 
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
-        {
-            localizedPriceString = priceString; localizedTitle = title; localizedDescription = description; isoCurrencyCode = currencyCode;
-            this.localizedPrice = localizedPrice;
-        }
+        public ProductMetadata(string priceString) { localizedPriceString = priceString; }
     }
 
     public class Product
@@ -71,7 +64,7 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition;
         public ProductMetadata metadata;
         public bool availableToPurchase = true;
-        public string receipt, transactionID;
+        public string receipt;
         public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 
         public Product(ProductDefinition definition, ProductMetadata metadata, string receipt = null)
@@ -98,7 +91,7 @@ namespace UnityEngine.Purchasing
         // The stand-in store's price list, by product type.
         static readonly Dictionary<ProductType, decimal> Prices = new Dictionary<ProductType, decimal>
         {
-            { ProductType.Consumable, 0.99m }, { ProductType.NonConsumable, 2.99m }, { ProductType.Subscription, 4.99m },
+            { ProductType.Consumable, 0.99m }, { ProductType.NonConsumable, 2.99m },
         };
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
@@ -112,7 +105,7 @@ namespace UnityEngine.Purchasing
                     listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
                     return;
                 }
-                var products = builder.mProducts.ConvertAll(d => new Product(d, new ProductMetadata("$" + Prices[d.type].ToString(System.Globalization.CultureInfo.InvariantCulture), d.id, "", "USD", Prices[d.type])));
+                var products = builder.mProducts.ConvertAll(d => new Product(d, new ProductMetadata("$" + Prices[d.type].ToString(System.Globalization.CultureInfo.InvariantCulture))));
                 listener.OnInitialized(new Controller(listener, new ProductCollection(products.ToArray())), new Extensions());
             });
         }
@@ -131,10 +124,6 @@ namespace UnityEngine.Purchasing
                 Product p = products.WithID(productId);
                 EngineHost.Later(() => mListener.OnPurchaseFailed(p, PurchaseFailureReason.PaymentDeclined));
             }
-
-            public void InitiatePurchase(Product product) { InitiatePurchase(product.definition.id); }
-
-            public void ConfirmPendingPurchase(Product product) { Debug.Log("[Store] confirm " + product.definition.id); }
         }
     }
 }

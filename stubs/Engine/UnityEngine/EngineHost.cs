@@ -15,6 +15,7 @@ public static class EngineHost
     public static bool QuitRequested;
     public static int LaunchNotificationId = -1;
     public static string LaunchNotificationTitle;
+    public static int LaunchSerial;
 
     internal static readonly List<GameObject> s_Objects = new();
     internal static readonly List<MonoBehaviour> s_Behaviours = new();
@@ -55,6 +56,7 @@ public static class EngineHost
             try { a(); } catch (Exception e) { Debug.LogException(e); }
         s_Behaviours.RemoveAll(b => b.m_Destroyed);
         s_Objects.RemoveAll(g => g.m_Destroyed);
+        if (Time.frameCount == 1) SetFocus(true); // the player starts focused: OnApplicationPause(false), OnApplicationFocus(true)
         MonoBehaviour[] all = s_Behaviours.ToArray();
         foreach (MonoBehaviour b in all)
             if (b.m_On && !b.m_Started) { b.m_Started = true; Call(b, "Start"); }
@@ -73,9 +75,9 @@ public static class EngineHost
     }
 
     public static void SetKey(KeyCode key, bool held) { if (held) Input.s_Held.Add(key); else Input.s_Held.Remove(key); }
-    public static void SetMouse(bool down, Vector3 position) { SetKey(KeyCode.Mouse0, down); Input.mousePosition = position; }
     public static void SetReachable(bool on) => Application.internetReachability = on ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
-    public static void SetLaunchIntent(int notificationId, string title) { LaunchNotificationId = notificationId; LaunchNotificationTitle = title; }
+    // Each launch brings a fresh intent (LaunchSerial counts them).
+    public static void SetLaunchIntent(int notificationId, string title) { LaunchNotificationId = notificationId; LaunchNotificationTitle = title; LaunchSerial++; }
 
     // To background: OnApplicationFocus(false) then OnApplicationPause(true) on every behaviour; back: the reverse.
     public static void SetFocus(bool focus)

@@ -20,7 +20,7 @@ public static class Time
     public static float fixedDeltaTime { get; set; } = 0.02f;
 }
 
-// Keys and the mouse as the host sets them (EngineHost.SetKey/SetMouse); Down/Up hold for one frame.
+// Keys and the mouse as the host sets them (EngineHost.SetKey); Down/Up hold for one frame.
 public static class Input
 {
     internal static readonly HashSet<KeyCode> s_Held = new();
