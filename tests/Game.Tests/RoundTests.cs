@@ -249,4 +249,60 @@ public class RoundTests
             Assert.True(at >= 0, clip + " not played in order");
         }
     }
+
+    // The round's rewards: found daily items, the day's completion, a level-up, all doubled (and the pickups
+    // added again) with the tri doubler; the world's highscore is kept only when beaten.
+    [Theory]
+    [InlineData(false, 1)]
+    [InlineData(true, 2)]
+    public void RoundEnd_AddsRewards_KeepsHighscoreOnlyWhenBeaten(bool doubler, int times)
+    {
+        GameHost h = Start();
+        if (doubler)
+        {
+            IAPManager.Instance.ProcessPurchase(new PurchaseEventArgs(new Product(
+                new ProductDefinition(IAPManager.TRIDOUBLER_PRODUCTID, ProductType.NonConsumable), null, "test-receipt")));
+        }
+        string key = "BasicHighscore";
+        SaveGame.SetLong(key, 1000000);
+        Assert.True(h.Tap("PLAY"));
+        h.Wait(2);
+        for (int i = 0; i < DailyCollectibles.NUM_COLLECTIBLES; i++)
+        {
+            Game.roundStats.foundCollectibles[i] = true;
+            DailyCollectibles.SetFoundToday(i);
+        }
+        Game.mStats.XP = PlayerStats.XP_PER_LEVEL - 1;
+        int before = Game.GetTriCount(), pickups = Game.mPlayer.LastRoundCoinsCollected();
+
+        Game.PlayerDied("test");
+        int rewards = 25 + 50 + 75 + DailyCollectibles.COMPLETION_REWARD_AMOUNT + GameState.LEVEL_UP_TRI_REWARD;
+        Assert.Equal(before + rewards * times + (doubler ? pickups : 0), Game.GetTriCount());
+        Assert.Equal(1000000, SaveGame.GetLong(key));
+
+        SaveGame.SetLong(key, 1);
+        Game.NotifyPlayerRestart();
+        h.Wait(2);
+        Game.PlayerDied("test");
+        Assert.Equal(Game.mPlayer.Score(), SaveGame.GetLong(key));
+    }
+
+    // A chunk takes a pattern of its stage's window, unless the last pattern names its next one.
+    [Fact]
+    public void SpawnPatterns_PickedByStageWindow_ThenChained()
+    {
+        GameHost h = Start();
+        Assert.True(h.Tap("PLAY"));
+        var tris = new ChunkSpawnPattern { mMaxStage = 0, mNextPatternUserInput = 2 };
+        tris.spawnObjects.Add(new WorldObj(0, 2)); // a tri
+        var towers = new ChunkSpawnPattern { mMinStage = 5 };
+        towers.spawnObjects.Add(new WorldObj(0, 1)); // a tower, outside stage 0's window
+        Game.worldDef.patterns.mPatterns = new System.Collections.Generic.List<ChunkSpawnPattern> { tris, towers };
+
+        Game.spawnManager.StartRound(); // the approach chunk, then chunks 1 and 2 of region 0
+        h.Wait(0.02f); // the earlier world is destroyed at the end of the frame
+        var spawned = Game.spawnManager.GetComponentsInChildren<Transform>()
+            .Where(t => t.parent == Game.spawnManager.transform && t.name != "Whizby").OrderBy(t => t.position.x).Select(t => t.name);
+        Assert.Equal(new[] { "tri", "tower" }, spawned);
+    }
 }

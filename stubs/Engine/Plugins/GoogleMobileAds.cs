@@ -17,11 +17,7 @@ namespace GoogleMobileAds.Api
 
     public class AdFailedToLoadEventArgs : EventArgs { public string Message { get; set; } }
 
-    public class Reward : EventArgs
-    {
-        public string Type { get; set; }
-        public double Amount { get; set; }
-    }
+    public class Reward : EventArgs { }
 
     public class RewardBasedVideoAd
     {
@@ -57,7 +53,7 @@ namespace GoogleMobileAds.Api
             if (OnAdStarted != null) OnAdStarted(this, EventArgs.Empty);
             bool watched = Application.internetReachability != NetworkReachability.NotReachable;
             if (!watched) Debug.Log("[GoogleMobileAds] the video cannot play: no network");
-            if (watched && OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "reward", Amount = 1 });
+            if (watched && OnAdRewarded != null) OnAdRewarded(this, new Reward());
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
         }
     }

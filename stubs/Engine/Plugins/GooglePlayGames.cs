@@ -29,23 +29,19 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public interface ISavedGameMetadata
     {
         string Filename { get; }
-        string Description { get; }
         bool IsOpen { get; }
-        DateTime LastModifiedTimestamp { get; }
     }
 
     public class SavedGameMetadataUpdate
     {
         public string UpdatedDescription { get; private set; }
         public byte[] UpdatedPngCoverImage { get; private set; }
-        public TimeSpan? UpdatedPlayedTime { get; private set; }
 
         public class Builder
         {
             SavedGameMetadataUpdate mUpdate = new SavedGameMetadataUpdate();
             public Builder WithUpdatedDescription(string description) { mUpdate.UpdatedDescription = description; return this; }
             public Builder WithUpdatedPngCoverImage(byte[] png) { mUpdate.UpdatedPngCoverImage = png; return this; }
-            public Builder WithUpdatedPlayedTime(TimeSpan played) { mUpdate.UpdatedPlayedTime = played; return this; }
             public SavedGameMetadataUpdate Build() { return mUpdate; }
         }
     }
@@ -176,7 +172,6 @@ namespace GooglePlayGames
             public string Filename { get; set; }
             public string Description { get; set; }
             public bool IsOpen { get; set; }
-            public DateTime LastModifiedTimestamp { get; set; }
         }
 
         class SavedGameClient : ISavedGameClient
@@ -187,8 +182,7 @@ namespace GooglePlayGames
             {
                 string p = PathOf(filename);
                 return new Metadata { Filename = filename, IsOpen = open,
-                    Description = File.Exists(p + ".txt") ? File.ReadAllText(p + ".txt") : "",
-                    LastModifiedTimestamp = File.Exists(p + ".bin") ? File.GetLastWriteTime(p + ".bin") : DateTime.MinValue };
+                    Description = File.Exists(p + ".txt") ? File.ReadAllText(p + ".txt") : "" };
             }
 
             // Prints the call; answers the failure status, or Success when the call can go ahead.
@@ -229,7 +223,7 @@ namespace GooglePlayGames
                 if (updateForMetadata.UpdatedPngCoverImage != null) File.WriteAllBytes(p + ".png", updateForMetadata.UpdatedPngCoverImage);
                 if (updateForMetadata.UpdatedDescription != null) File.WriteAllText(p + ".txt", updateForMetadata.UpdatedDescription);
                 Debug.Log("[PlayGames] wrote saved game " + metadata.Filename + ": " + updatedBinaryData.Length + " bytes, \""
-                    + Meta(metadata.Filename, false).Description + "\"" + (updateForMetadata.UpdatedPlayedTime.HasValue ? ", played " + updateForMetadata.UpdatedPlayedTime.Value : ""));
+                    + Meta(metadata.Filename, false).Description + "\"");
                 completedCallback(status, Meta(metadata.Filename, false));
             }
         }

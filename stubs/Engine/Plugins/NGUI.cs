@@ -7,8 +7,6 @@ public class UIWidget : MonoBehaviour
     public int depth;
     public int width = 100;
     public int height = 100;
-    public Color color = new Color(1f, 1f, 1f);
-    public float alpha { get { return color.a; } set { color.a = value; } }
 }
 
 public class UILabel : UIWidget
@@ -39,7 +37,6 @@ public class UIInput : MonoBehaviour
 
 public class UIButton : MonoBehaviour
 {
-    public bool isEnabled = true;
 }
 
 public class UIKeyNavigation : MonoBehaviour
@@ -56,13 +53,10 @@ public class UIButtonKeys : UIKeyNavigation
 public class UIEventListener : MonoBehaviour
 {
     public delegate void VoidDelegate(GameObject go);
-    public delegate void BoolDelegate(GameObject go, bool state);
     public VoidDelegate onClick;
-    public BoolDelegate onPress, onSelect;
 
     void OnClick() { if (onClick != null) onClick(gameObject); }
-    void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
-    void OnSelect(bool selected) { if (onSelect != null) onSelect(gameObject, selected); }
+    void OnPress(bool isPressed) { } // a receiver for the OnPress that game over sends
 
     public static UIEventListener Get(GameObject go)
     {
@@ -113,7 +107,6 @@ public class UICamera : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-    public float cellWidth = 200f;
     public float cellHeight = 200f;
 
     public void Reposition()

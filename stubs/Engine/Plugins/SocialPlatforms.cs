@@ -19,7 +19,6 @@ namespace UnityEngine.SocialPlatforms
     {
         int rank { get; }
         long value { get; }
-        string userID { get; }
     }
 
     public interface ILeaderboard

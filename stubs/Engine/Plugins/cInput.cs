@@ -31,7 +31,6 @@ public static class cInput
     }
 
     public static bool GetKey(string action) { return Test(action, Input.GetKey); }
-    public static bool GetButton(string action) { return Test(action, Input.GetKey); }
     public static bool GetButtonDown(string action) { return Test(action, Input.GetKeyDown); }
     public static bool GetButtonUp(string action) { return Test(action, Input.GetKeyUp); }
 

@@ -19,14 +19,13 @@ namespace UnityEngine
             mInput = mInputNext; mInputNext = new Dictionary<string, object>();
             mCounts.Clear();
             GUI.enabled = true;
-            GUI.color = GUI.contentColor = GUI.backgroundColor = Color.white;
+            GUI.color = GUI.contentColor = Color.white;
             draw();
         }
 
         public static void ClickButton(string text) { mClickNext = text; }
         public static void SetTextField(int index, string text) { mInputNext["TextField" + index] = text; }
         public static void SetSlider(int index, float value) { mInputNext["Slider" + index] = value; }
-        public static void SetToggle(int index, bool value) { mInputNext["Toggle" + index] = value; }
 
         internal static bool Button(string text)
         {
@@ -50,16 +49,14 @@ namespace UnityEngine
     public class GUIStyle
     {
         public static GUIStyle none = new GUIStyle();
-        public string name = "";
-        public static implicit operator GUIStyle(string name) { return new GUIStyle { name = name }; }
+        public static implicit operator GUIStyle(string name) { return new GUIStyle(); }
     }
 
     public class GUIContent
     {
         public string text = "";
-        public Texture image;
         public GUIContent(string text) { this.text = text; }
-        public GUIContent(Texture image) { this.image = image; }
+        public GUIContent(Texture image) { }
     }
 
     public class GUILayoutOption
@@ -71,13 +68,12 @@ namespace UnityEngine
     public static class GUI
     {
         public delegate void WindowFunction(int id);
-        public static Color color = Color.white, contentColor = Color.white, backgroundColor = Color.white;
+        public static Color color = Color.white, contentColor = Color.white;
         public static bool enabled = true;
 
         public static void SetNextControlName(string name) { }
         public static void DrawTexture(Rect position, Texture image) { }
         public static void Box(Rect position, string text, GUIStyle style = null) { IMGUIHost.Controls.Add("Box:" + text); }
-        public static void Label(Rect position, string text) { IMGUIHost.Controls.Add("Label:" + text); }
         public static bool Button(Rect position, string text, GUIStyle style = null) { return IMGUIHost.Button(text); }
         public static bool Button(Rect position, GUIContent content, GUIStyle style = null) { return IMGUIHost.Button(content.text); }
 
@@ -138,7 +134,6 @@ namespace UnityEngine
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void EndVertical() { }
         public static void FlexibleSpace() { }
-        public static void Space(float pixels) { }
 
         public static GUILayoutOption Width(float width) { return new GUILayoutOption("Width", width); }
         public static GUILayoutOption Height(float height) { return new GUILayoutOption("Height", height); }

@@ -41,10 +41,7 @@ namespace UnityEngine
 
     public class ControllerColliderHit
     {
-        public CharacterController controller;
-        public Collider collider;
         public GameObject gameObject;
-        public Vector3 point, normal, moveDirection;
     }
 
     public class CharacterController : Collider
@@ -52,7 +49,6 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f, height = 2f;
         public Vector3 velocity;
-        public bool isGrounded;
 
         public override Bounds bounds { get { return new Bounds(transform.position + center, new Vector3(2 * radius, height, 2 * radius)); } }
 
@@ -96,16 +92,11 @@ namespace UnityEngine
                     break;
                 Vector3 normal = Axis(hitAxis, m[hitAxis] > 0 ? -1 : 1);
                 flags |= normal.y > 0 ? CollisionFlags.Below : normal.y < 0 ? CollisionFlags.Above : CollisionFlags.Sides;
-                gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit
-                {
-                    controller = this, collider = hit, gameObject = hit.gameObject, point = bounds.center - Vector3.Scale(bounds.extents, normal),
-                    normal = normal, moveDirection = motion.normalized,
-                }, SendMessageOptions.DontRequireReceiver);
+                gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { gameObject = hit.gameObject }, SendMessageOptions.DontRequireReceiver);
                 left = left * (1 - first);
                 left -= normal * Vector3.Dot(left, normal);
             }
             velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
-            isGrounded = (flags & CollisionFlags.Below) != 0;
 
             Bounds swept = from;
             swept.Encapsulate(bounds);
@@ -121,22 +112,13 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point, normal;
+        public Vector3 point;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
-        {
-            RaycastHit hit;
-            return Raycast(origin, direction, out hit, maxDistance, DefaultRaycastLayers);
-        }
-
         /// <summary>Nearest solid box on a masked layer that the ray enters within maxDistance.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
@@ -161,7 +143,7 @@ namespace UnityEngine
                 }
                 if (axis >= 0 && enter <= exit && enter < hitInfo.distance)
                 {
-                    hitInfo = new RaycastHit { collider = c, distance = enter, point = origin + direction.normalized * enter, normal = Collider.Axis(axis, d[axis] > 0 ? -1 : 1) };
+                    hitInfo = new RaycastHit { collider = c, distance = enter, point = origin + direction.normalized * enter };
                 }
             }
             return hitInfo.collider != null;
@@ -173,16 +155,11 @@ namespace UnityEngine
         static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Buildings", "Collectibles", "Player" };
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(Names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < Names.Length ? Names[layer] ?? "" : ""; }
-        public static int GetMask(params string[] layerNames) { return layerNames.Select(NameToLayer).Where(l => l >= 0).Sum(l => 1 << l); }
     }
 
     // Editor drawing aids: nothing is drawn.
     public static class Gizmos
     {
-        public static Color color = Color.white;
         public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }

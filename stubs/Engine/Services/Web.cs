@@ -138,8 +138,6 @@ namespace UnityEngine.Networking
         }
 
         public bool isNetworkError { get { return isDone && mCall.networkError; } }
-        public bool isHttpError { get { return isDone && !mCall.networkError && mCall.responseCode >= 400; } }
         public string error { get { return isDone ? mCall.error : null; } }
-        public long responseCode { get { return isDone ? mCall.responseCode : 0; } }
     }
 }

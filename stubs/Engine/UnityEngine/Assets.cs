@@ -36,17 +36,13 @@ public static class Resources
         return null;
     }
     public static Object Load(string path, Type systemTypeInstance) => Load(path) is Object o && systemTypeInstance.IsInstanceOfType(o) ? o : null;
-    public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 }
 
 public class TextAsset : Object
 {
     readonly byte[] m_Bytes;
-    public TextAsset() : this("") { }
-    public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
     internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
     public string text => Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF');
-    public byte[] bytes => m_Bytes;
 }
 
 public class Texture : Object
@@ -99,7 +95,5 @@ public class Texture2D : Texture
 public class Material : Object
 {
     readonly Dictionary<string, Texture> m_Textures = new();
-    public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
     public Texture GetTexture(string name) => m_Textures.TryGetValue(name, out Texture t) ? t : null;
-    public void SetTexture(string name, Texture value) => m_Textures[name] = value;
 }

@@ -33,7 +33,6 @@ public class AudioSource : Behaviour
         Console.WriteLine("[Audio] " + name + " plays " + clip.name + (loop ? " (loop)" : ""));
     }
     public void Stop() => m_Playing = false;
-    public void Pause() => m_Playing = false;
     public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
     {
         if (clip is not null) Console.WriteLine("[Audio] " + name + " plays " + clip.name + " once");

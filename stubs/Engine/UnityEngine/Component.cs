@@ -13,13 +13,10 @@ public class Component : Object
 
     public T GetComponent<T>() => m_GameObject.GetComponent<T>();
     public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-    public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
 
-    public void SendMessage(string methodName, SendMessageOptions options) => m_GameObject.SendMessage(methodName, options);
     public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_GameObject.SendMessage(methodName, value, options);
     public void BroadcastMessage(string methodName, SendMessageOptions options) => m_GameObject.BroadcastMessage(methodName, options);
-    public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_GameObject.BroadcastMessage(methodName, value, options);
 }
 
 public class Behaviour : Component
@@ -30,5 +27,4 @@ public class Behaviour : Component
         get => m_Enabled;
         set { if (m_Enabled == value) return; m_Enabled = value; EngineHost.Apply(this); }
     }
-    public bool isActiveAndEnabled => m_On;
 }

@@ -185,7 +185,7 @@ public static class EngineHost
             Console.WriteLine("[Coroutine] couldn't be started because the game object '" + owner.name + "' is inactive");
             return null;
         }
-        var c = new Coroutine { m_Owner = owner, m_Name = name, m_Routine = routine };
+        var c = new Coroutine { m_Owner = owner, m_Name = name };
         c.m_Stack.Push(routine);
         s_Coroutines.Add(c);
         Advance(c);

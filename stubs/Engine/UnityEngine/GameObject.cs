@@ -12,7 +12,6 @@ public sealed class GameObject : Object
     public int layer { get; set; }
     public string tag { get; set; } = "Untagged";
 
-    public GameObject() : this("New Game Object") { }
     public GameObject(string name, params Type[] components)
     {
         this.name = name;
@@ -66,7 +65,6 @@ public sealed class GameObject : Object
         foreach (Transform c in transform.m_Children) c.gameObject.Collect(list, all);
     }
 
-    public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
     public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
     {
         if (EngineHost.Send(this, methodName, value) == 0) NoReceiver(methodName, options);

@@ -20,18 +20,8 @@ public class MonoBehaviour : Behaviour
         return EngineHost.StartCoroutine(this, (IEnumerator)m.Invoke(this, EngineHost.Args(m, value)), methodName);
     }
     public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, c => c.m_Name == methodName);
-    public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, c => c.m_Routine == routine);
     public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(this, c => c == routine);
     public void StopAllCoroutines() => EngineHost.StopCoroutines(this, c => true);
-
-    public void Invoke(string methodName, float time) => StartCoroutine(InvokeLater(methodName, time));
-    IEnumerator InvokeLater(string methodName, float time)
-    {
-        yield return new WaitForSeconds(time);
-        EngineHost.Call(this, methodName);
-    }
-
-    public static void print(object message) => Debug.Log(message);
 }
 
 public class YieldInstruction { }
@@ -41,7 +31,6 @@ public sealed class Coroutine : YieldInstruction
 {
     internal MonoBehaviour m_Owner;
     internal string m_Name;
-    internal IEnumerator m_Routine;
     internal readonly Stack<IEnumerator> m_Stack = new();
     internal object m_Wait;
     internal int m_WaitFrame;

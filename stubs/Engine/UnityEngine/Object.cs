@@ -16,15 +16,12 @@ public class Object
 
     public virtual string name { get => m_Name; set => m_Name = value; }
     public HideFlags hideFlags { get; set; }
-    public int GetInstanceID() => m_Id;
 
     public static void Destroy(Object obj, float t = 0f) => EngineHost.QueueDestroy(obj, t);
-    public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
     public static void DontDestroyOnLoad(Object target) { } // one scene: nothing is unloaded
 
-    public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
-    public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null);
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, (position, rotation));
+    public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
+    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, (position, rotation));
 
     public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
     public static T[] FindObjectsOfType<T>() where T : Object
@@ -33,11 +30,11 @@ public class Object
         return (typeof(T) == typeof(GameObject) ? all : (IEnumerable<Object>)all.SelectMany(g => g.m_Components)).OfType<T>().ToArray();
     }
 
-    static Object Clone(Object original, Transform parent, (Vector3, Quaternion)? pose)
+    static Object Clone(Object original, (Vector3, Quaternion)? pose)
     {
         GameObject src = original as GameObject ?? ((Component)original).gameObject;
         var map = new Dictionary<Object, Object>();
-        GameObject copy = CloneTree(src, map, parent);
+        GameObject copy = CloneTree(src, map, null);
         copy.name = src.name + "(Clone)";
         if (pose.HasValue) { copy.transform.position = pose.Value.Item1; copy.transform.rotation = pose.Value.Item2; }
         foreach (var pair in map)

@@ -2,7 +2,6 @@
 // SystemInfo, RenderSettings, Camera, RangeAttribute.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -12,12 +11,10 @@ namespace UnityEngine;
 public static class Time
 {
     public static float deltaTime { get; internal set; } = EngineHost.Step;
-    public static float unscaledDeltaTime => EngineHost.Step;
     public static float time { get; internal set; }
     public static float realtimeSinceStartup { get; internal set; }
     public static int frameCount { get; internal set; }
     public static float timeScale { get; set; } = 1f;
-    public static float fixedDeltaTime { get; set; } = 0.02f;
 }
 
 // Keys and the mouse as the host sets them (EngineHost.SetKey); Down/Up hold for one frame.
@@ -33,7 +30,6 @@ public static class Input
     }
     public static Vector3 mousePosition { get; internal set; }
     public static bool backButtonLeavesApp { get; set; }
-    public static bool anyKey => s_Held.Count > 0;
     public static bool anyKeyDown => s_Down.Count > 0;
     public static bool GetKey(KeyCode key) => s_Held.Contains(key);
     public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
@@ -59,7 +55,6 @@ public enum KeyCode
 }
 
 public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
 public static class Application
 {
@@ -68,8 +63,6 @@ public static class Application
     public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "arcade-standin");
     public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
     public static bool isEditor => false;
-    public static bool isPlaying => true;
-    public static RuntimePlatform platform => RuntimePlatform.Android;
     public static int targetFrameRate { get; set; } = -1;
     public static void OpenURL(string url) => Console.WriteLine("[Application] OpenURL " + url);
     public static void Quit()
@@ -94,13 +87,8 @@ public static class PlayerPrefs
     static string Get(string key, char kind) => s_Values.TryGetValue(key, out string v) && v[0] == kind ? v.Substring(1) : null;
     public static bool HasKey(string key) => s_Values.ContainsKey(key);
     public static void SetString(string key, string value) => Set(key, "s" + value);
-    public static void SetInt(string key, int value) => Set(key, "i" + value.ToString(CultureInfo.InvariantCulture));
-    public static void SetFloat(string key, float value) => Set(key, "f" + value.ToString("R", CultureInfo.InvariantCulture));
     public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
-    public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string s ? int.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
-    public static float GetFloat(string key, float defaultValue = 0f) => Get(key, 'f') is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
     public static void DeleteKey(string key) { s_Values.Remove(key); Save(); }
-    public static void DeleteAll() { s_Values.Clear(); Save(); }
 }
 
 // Prints one line per message to standard output.
@@ -111,7 +99,6 @@ public static class Debug
     public static void Log(object message) => Write("", message);
     public static void LogWarning(object message) => Write("[Warning] ", message);
     public static void LogError(object message) => Write("[Error] ", message);
-    public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
     public static void LogException(Exception e)
     {
         Write("[Exception] ", e.GetType().Name + ": " + e.Message);
@@ -157,6 +144,5 @@ public class Camera : Behaviour
 [AttributeUsage(AttributeTargets.Field)]
 public sealed class RangeAttribute : Attribute
 {
-    public readonly float min, max;
-    public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+    public RangeAttribute(float min, float max) { }
 }

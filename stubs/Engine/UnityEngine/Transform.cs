@@ -24,19 +24,14 @@ public class Transform : Component, IEnumerable
         get => m_Parent is null ? m_Rot : m_Parent.rotation * m_Rot;
         set => m_Rot = m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
     }
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     public Vector3 lossyScale => m_Parent is null ? m_Scale : Vector3.Scale(m_Parent.lossyScale, m_Scale);
     public Vector3 forward => rotation * Vector3.forward;
-    public Vector3 right => rotation * Vector3.right;
-    public Vector3 up => rotation * Vector3.up;
 
     public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
     public Vector3 InverseTransformPoint(Vector3 p) => Divide(Quaternion.Inverse(rotation) * (p - position), lossyScale);
-    public void Translate(Vector3 translation) => position += rotation * translation;
     static Vector3 Divide(Vector3 a, Vector3 b) => new(b.x != 0 ? a.x / b.x : 0, b.y != 0 ? a.y / b.y : 0, b.z != 0 ? a.z / b.z : 0);
 
     public Transform parent { get => m_Parent; set => SetParent(value, true); }
-    public void SetParent(Transform p) => SetParent(p, true);
     public void SetParent(Transform p, bool worldPositionStays)
     {
         if (ReferenceEquals(p, m_Parent) || (p is not null && p.IsChildOf(this))) return;
@@ -54,7 +49,6 @@ public class Transform : Component, IEnumerable
         EngineHost.Refresh(gameObject);
     }
 
-    public Transform root => m_Parent is null ? this : m_Parent.root;
     public int childCount => m_Children.Count;
     public Transform GetChild(int index) => m_Children[index];
     public bool IsChildOf(Transform t) => ReferenceEquals(this, t) || (m_Parent is not null && m_Parent.IsChildOf(t));
