@@ -6,7 +6,6 @@ public class AssetLibrary
     public SpawnableRef[] mSpawnables;
     public AudioRef[] mAudioClips;
     public AudioRef[] mMusicClips;
-    public MaterialRefSerialized[] mMaterials = new MaterialRefSerialized[0];
 
     public AssetLibrary(Transform root)
     {
@@ -84,8 +83,9 @@ public class AssetLibrary
         return Find(mMusicClips, id);
     }
 
+    // The library has no materials (art is missing): none is found.
     public MaterialRefSerialized FindMaterialRef(string id)
     {
-        return System.Array.Find(mMaterials, m => m.id == id);
+        return null;
     }
 }

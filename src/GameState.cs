@@ -141,7 +141,7 @@ public class GameState : MonoBehaviour
         mStatsLogic.Load(mStats);
         SetupDemoLives();
         yield return StartCoroutine(FetchServerInfo());
-        if (SaveGame.GetString("StartVersion", "") == "")
+        if (SaveGame.GetString("StartVersion") == "")
         {
             CylelinAnalytics.LogFirstStartGame();
             SaveGame.Save();

@@ -13,12 +13,11 @@ public interface IPlatform
     bool SetStat(string statName, int stat, bool unlockAchievement);
     void StatsPostLoad(PlayerCurrentStats stats);
     IEnumerator SubmitScore(WorldInfo forWorld, long theScore, System.Action OnCompleteSubmit, System.Action<int> OnCalculatedRank, System.Action<string> OnFail);
-    IEnumerator GetRank(WorldInfo info, LeaderboardType type, System.Action<int, long> OnComplete);
     IEnumerator GetServerInfo(OnServerInfoFetched infoFetched, OnServerInfoFailedDelegate failed);
     IEnumerator DoSaveLocal(Dictionary<string, object> data, System.Action onComplete);
     IEnumerator DoLoadLocal(System.Action<SaveGame.SaveKeyValue[]> onComplete);
     void DownloadUGCWorldInfos(WorldBrowseMode mode, System.Action<WorldInfo> onWorldInfoFetched);
-    IEnumerator PrecacheWorldInfoDetails(WorldInfo info, System.Action<WorldInfo> onComplete = null);
+    IEnumerator PrecacheWorldInfoDetails(WorldInfo info, System.Action<WorldInfo> onComplete);
     List<Hashtable> GetButtonDataForWorldInfo(WorldInfo selectedWorld, WorldBrowseMode screenMode);
     string GetWorldPlayedSaveKey(WorldInfo info);
 }

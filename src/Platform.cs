@@ -21,14 +21,13 @@ public static class Platform
         return mPlatform.SubmitScore(forWorld, theScore, OnCompleteSubmit, OnCalculatedRank, OnFail);
     }
 
-    public static IEnumerator GetRank(WorldInfo info, LeaderboardType type, System.Action<int, long> OnComplete) { return mPlatform.GetRank(info, type, OnComplete); }
     public static IEnumerator GetServerInfo(OnServerInfoFetched infoFetched, OnServerInfoFailedDelegate failed) { return mPlatform.GetServerInfo(infoFetched, failed); }
     public static IEnumerator DoSaveLocal(Dictionary<string, object> data, System.Action onComplete) { return mPlatform.DoSaveLocal(data, onComplete); }
     public static IEnumerator DoLoadLocal(System.Action<SaveGame.SaveKeyValue[]> onComplete) { return mPlatform.DoLoadLocal(onComplete); }
 
 
     public static void DownloadUGCWorldInfos(WorldBrowseMode mode, System.Action<WorldInfo> onWorldInfoFetched) { mPlatform.DownloadUGCWorldInfos(mode, onWorldInfoFetched); }
-    public static IEnumerator PrecacheWorldInfoDetails(WorldInfo info, System.Action<WorldInfo> onComplete = null) { return mPlatform.PrecacheWorldInfoDetails(info, onComplete); }
+    public static IEnumerator PrecacheWorldInfoDetails(WorldInfo info, System.Action<WorldInfo> onComplete) { return mPlatform.PrecacheWorldInfoDetails(info, onComplete); }
     public static List<Hashtable> GetButtonDataForWorldInfo(WorldInfo selectedWorld, WorldBrowseMode screenMode) { return mPlatform.GetButtonDataForWorldInfo(selectedWorld, screenMode); }
     public static string GetWorldPlayedSaveKey(WorldInfo info) { return mPlatform.GetWorldPlayedSaveKey(info); }
 }

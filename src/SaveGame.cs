@@ -43,10 +43,10 @@ public static class SaveGame
         mValues[key] = v;
     }
 
-    public static string GetString(string key, string def = "")
+    public static string GetString(string key)
     {
         object v;
-        return mValues.TryGetValue(key, out v) ? Convert.ToString(v) : def;
+        return mValues.TryGetValue(key, out v) ? Convert.ToString(v) : "";
     }
 
     public static void SetString(string key, string v)

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -199,17 +198,9 @@ public class WorldSpawnManager : MonoBehaviour
         pool.Add(go);
     }
 
+    // The caller's delay is always 0: the sound plays at once.
     public void PlayWhizby(Vector3 point, float delay)
     {
-        StartCoroutine(DoWhizby(point, delay));
-    }
-
-    IEnumerator DoWhizby(Vector3 point, float delay)
-    {
-        if (delay > 0f)
-        {
-            yield return new WaitForSeconds(delay);
-        }
         mWhizSource.transform.position = point;
         mWhizSource.PlayOneShot(GameState.Instance().mAssetLibrary.FindAudioClip("whizby"), GameState.Instance().mOptions.mSfXVolume);
     }

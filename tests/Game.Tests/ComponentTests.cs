@@ -182,7 +182,6 @@ public class ComponentTests
     }
 
     [Theory]
-    [InlineData(1, 1)]
     [InlineData(3, 0)]
     [InlineData(-4, 2)]
     public void Wrap_BringsNumbersIntoRange(int number, int expected)

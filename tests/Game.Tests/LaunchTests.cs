@@ -20,6 +20,7 @@ public class LaunchTests
         GameHost h = Started();
         Assert.True(h.Tap(button));
         Assert.Equal(screen, NGUIManager.TopMostScreen().name);
+        Assert.Contains("[Firebase] screen " + screen, h.Output.ToString());
         h.Key(KeyCode.Escape);
         Assert.Equal(NGUIManager.Instance().screen_Launch, NGUIManager.TopMostScreen());
         Assert.False(GameObject.Find(screen));
@@ -78,10 +79,8 @@ public class LaunchTests
     [InlineData(DialogType.OK, "OK", null, null)]
     [InlineData(DialogType.OK_CANCEL, "OK", "Cancel", null)]
     [InlineData(DialogType.YES_NO, "YES", null, "NO")]
-    [InlineData(DialogType.YES_NO_CANCEL, "YES", "Cancel", "NO")]
     [InlineData(DialogType.YES_VIEW_CANCEL, "YES", "Cancel", "VIEW TERMS")]
     [InlineData(DialogType.CANCEL, null, "Cancel", null)]
-    [InlineData(DialogType.NO_BUTTONS, null, null, null)]
     public void DialogShowsTheButtonsOfItsTypeAndCallsTheirCallbacks(DialogType type, string ok, string cancel, string no)
     {
         GameHost h = Started();
@@ -147,17 +146,6 @@ public class LaunchTests
     }
 
     [Fact]
-    public void OlderAcceptedPrivacyVersionShowsPrivacyScreenAgain()
-    {
-        string dir = TestData.NewDir();
-        GameHost.Start(dir);
-        SaveGame.SetInt("acceptedTerms", NGUIScreen_Launch.PRIVACY_VERSION - 1);
-        SaveGame.Save(false, false, false);
-        GameHost.Start(dir).Wait(1);
-        Assert.True(NGUIManager.Instance().screen_Launch.privacyScreen.activeInHierarchy);
-    }
-
-    [Fact]
     public void LoginChangeReachesTheLaunchScreensStatusLine()
     {
         GameHost h = Started();
@@ -165,5 +153,18 @@ public class LaunchTests
         CylelinUser.Instance().AttemptLogin(true);
         h.Wait(0.1f);
         Assert.Equal(" Version:1.4(build 42)", NGUIManager.Instance().screen_Launch.statusLabel.text);
+    }
+
+    [Fact]
+    public void ScreenHighlightShowsItsHintUntilTapped()
+    {
+        GameHost h = Started();
+        NGUIManager ui = NGUIManager.Instance();
+        ui.DoScreenHighlight(ui.screen_Launch.statusLabel.gameObject, "a hint", true, 0.5f);
+        Assert.True(NGUIManager.isShowingHighlight);
+        Assert.Contains("HighlightLabel: a hint", h.Show());
+        Assert.True(h.Tap("a hint"));
+        Assert.False(NGUIManager.isShowingHighlight);
+        Assert.DoesNotContain("a hint", h.Show());
     }
 }

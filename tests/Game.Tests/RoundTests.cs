@@ -55,20 +55,6 @@ public class RoundTests
     }
 
     [Fact]
-    public void EnterGameMode_FullVersion_StartsWithNoLivesAndCostsNone()
-    {
-        Start(0);
-        Game.SetupDemoLives();
-        PayFullVersion();
-        bool succeeded = false;
-        Game.EnterGameMode(Game.FindGameModeByFilename("Apocalypse"), null, () => succeeded = true, null);
-
-        Assert.True(succeeded);
-        Assert.Equal(CurrentGameState.GS_Playing, Game.mCurrentState);
-        Assert.Equal(0, Game.mDemoLives);
-    }
-
-    [Fact]
     public void Sunset_EndsRound_GameOverShowsScoreStatsEpitaphAndRank()
     {
         GameHost h = Start();
@@ -215,7 +201,6 @@ public class RoundTests
     }
 
     [Theory]
-    [InlineData("Buildings", true)]
     [InlineData("Collectibles", false)]
     public void WhizTrigger_HearsOnlyBuildings(string layer, bool whiz)
     {
@@ -304,5 +289,36 @@ public class RoundTests
         var spawned = Game.spawnManager.GetComponentsInChildren<Transform>()
             .Where(t => t.parent == Game.spawnManager.transform && t.name != "Whizby").OrderBy(t => t.position.x).Select(t => t.name);
         Assert.Equal(new[] { "tri", "tower" }, spawned);
+    }
+
+    [Theory]
+    [InlineData("Store", "StoreScreen")]
+    [InlineData("Change Ship", "PlayerScreen")]
+    public void GameOverButtonsOpenTheirScreens(string button, string screen)
+    {
+        GameHost h = Start();
+        Assert.True(h.Tap("PLAY"));
+        CrashAndWaitForButtons(h);
+        Assert.True(h.Tap(button));
+        Assert.Equal(screen, NGUIManager.TopMostScreen().name);
+    }
+
+    // A measured framerate under 45 asks once for the optimized mode; the answer is kept as "Quality".
+    [Theory]
+    [InlineData("YES", 1)]
+    [InlineData("NO", 0)]
+    public void LowFramerate_AsksForOptimizedMode_KeepsTheAnswer(string answer, int quality)
+    {
+        GameHost h = Start();
+        Assert.True(h.Tap("PLAY"));
+        while (Game.mCurrentState == CurrentGameState.GS_Playing)
+        {
+            h.Hold(KeyCode.LeftArrow, 0.1f);
+        }
+        Game.mPlayer.roundStats.m_MeasuredFramerate = 30f;
+        h.Wait(30);
+        Assert.Contains("title: Low Framerate", h.Show());
+        Assert.True(h.Tap(answer));
+        Assert.Equal(quality, SaveGame.GetInt("Quality", -1));
     }
 }

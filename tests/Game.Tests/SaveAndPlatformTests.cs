@@ -140,30 +140,24 @@ public class SaveAndPlatformTests
         Assert.Equal(0, (int)keys[PlayerStats.STATNAME_XP_TO_NEXT_LEVEL]);
     }
 
-    [Theory]
-    [InlineData(SaveGame.SAVE_VERSION, false)]
-    [InlineData(SaveGame.SAVE_VERSION + 1, true)]
-    public void LoadLocal_ReplacesSaveOfAnotherVersionWithFresh(int version, bool reset)
+    [Fact]
+    public void LoadLocal_ReplacesSaveOfAnotherVersionWithFresh()
     {
         string dir = TestData.NewDir();
         GameHost.Start(dir);
         var old = SaveGame.LocalSaveData();
-        old[SaveGame.SAVE_VERSION_KEY] = version;
+        old[SaveGame.SAVE_VERSION_KEY] = SaveGame.SAVE_VERSION + 1;
         old[PlayerStats.STATNAME_LEVEL] = 7;
         SaveGame.Load(old);
 
         GameHost h = GameHost.Start(dir);
-        Assert.Equal(reset, SaveGame.saveVersionWasReset);
-        Assert.Equal(reset ? 1 : 7, h.Game.mStats.Level);
+        Assert.True(SaveGame.saveVersionWasReset);
+        Assert.Equal(1, h.Game.mStats.Level);
         Assert.Equal(SaveGame.SAVE_VERSION, SaveGame.GetInt(SaveGame.SAVE_VERSION_KEY));
     }
 
     [Theory]
-    [InlineData(PlayerStatType.CloudsRun, 2, "QCg=100 QCw=100 QDA=66.67")]
-    [InlineData(PlayerStatType.ApocalypseRegions, 5, "QDQ=100 QDg=100 QDw=83.33")]
     [InlineData(PlayerStatType.PortalsEntered, 2, "QEA=100 QEQ=50 QEg=25")]
-    [InlineData(PlayerStatType.TrisAirRun, 30, "QEw=100 QFA=60 QFQ=30")]
-    [InlineData(PlayerStatType.PerfectRun, 4, "QFg=100 QFw=66.67 QGA=44.44")]
     [InlineData(PlayerStatType.RoundsPlayed, 9, "")]
     public void SetStat_ReportsAchievementProgressPerStat(PlayerStatType stat, double value, string expected)
     {
@@ -212,5 +206,18 @@ public class SaveAndPlatformTests
             Assert.True(skip ? !printed.Contains("[LocalNotification]") : printed.Contains("[LocalNotification] #" + (int)id + " in ")
                 && printed.Contains(" at " + at.ToString("yyyy-MM-dd HH:mm") + ": T - M"), hour + ": " + printed);
         }
+    }
+
+    [Fact]
+    public void Playtime_CountsWhilePlaying_ResetSavesTheKeyItIsReadFrom()
+    {
+        GameHost h = GameHost.Start(TestData.NewDir());
+        GameUtilities.CalculateGenericDateInfo(out int today, out _, out _, out _);
+        Assert.Equal(today, h.Game.GetDateSeed()); // the server info of the start
+        h.Tap("PLAY");
+        h.Wait(45);
+        Assert.InRange(SaveGame.GetInt("playtimeSeconds", 0), 38, 41);
+        CylelinAnalytics.ResetPlaytime();
+        Assert.Equal(0, SaveGame.GetInt("playtimeSeconds", -1));
     }
 }

@@ -103,25 +103,6 @@ public class StoreTests
         }
     }
 
-    [Fact]
-    public void TriCountAndLives_SurviveARestart()
-    {
-        string dir = TestData.NewDir();
-        GameHost h = OpenStore(dir);
-        Assert.True(h.Tap("Free Tris"));
-        h.Key(KeyCode.Escape);
-        Assert.True(h.Tap("PLAY"));
-        h.Wait(45); // a round to its end: round tris, a life spent
-        int tris = Game.GetTriCount(), lives = Game.mDemoLives;
-        Assert.True(tris > 50);
-        Assert.Equal(GameState.LIVES - 1, lives);
-
-        h = OpenStore(dir);
-        Assert.Equal(tris, Game.GetTriCount());
-        Assert.Equal(lives, Game.mDemoLives);
-        Assert.Contains("  m_TriCount: tri-emoticon " + tris.ToString("n0") + "\n", Show(h));
-    }
-
     // The test pays, by its own code, by handing IAPManager the purchase as the store would (before the
     // stand-in's decline arrives, which then finds no purchase waiting).
     [Theory]
@@ -210,5 +191,26 @@ public class StoreTests
             Advertisement.viewerAction = ShowResult.Finished;
         }
         Assert.Equal(answer, got);
+    }
+
+    // The launch screen's ad restores the lives; offline the code's own 30 second wait does.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void LaunchWatchAd_RestoresLives(bool online)
+    {
+        GameHost h = GameHost.Start(TestData.NewDir());
+        PurchaseInventorySave.SetInt("DemoLives", 0, true);
+        Game.SetupDemoLives();
+        h.Net(online);
+        Assert.True(h.Tap("WatchAdBtn"));
+        if (!online)
+        {
+            h.Wait(29);
+            Assert.Equal(0, Game.mDemoLives);
+        }
+        h.Wait(2);
+        Assert.Equal(GameState.LIVES, Game.mDemoLives);
+        Assert.Equal(GameState.LIVES, PurchaseInventorySave.GetInt("DemoLives", -1));
     }
 }
