@@ -18,6 +18,7 @@ public class NGUIScreen_Worlds : NGUIScreen_Base, IHorizontalDraggable
     List<WorldInfo> mWorlds = new List<WorldInfo>();
     int mSelected;
     Vector3 mPreviewHome;
+    int mShownLives;
 
     public void EnableScreenWithMode(WorldBrowseMode mode)
     {
@@ -48,6 +49,7 @@ public class NGUIScreen_Worlds : NGUIScreen_Base, IHorizontalDraggable
 
     void ShowSelected()
     {
+        mShownLives = GameState.Instance().mDemoLives;
         WorldInfo world = Selected();
         previewTexture.mainTexture = null;
         worldNameLabel.text = (world != null) ? WorldName(world) : "";
@@ -104,33 +106,16 @@ public class NGUIScreen_Worlds : NGUIScreen_Base, IHorizontalDraggable
         }, null);
     }
 
+    // The launch screen's ad restores the lives; the buttons follow them.
     public void OnClick_WatchAd(GameObject src)
     {
-        AdManager.ShowAd(AdManager.unskippable, AdFinished);
+        NGUIManager.Instance().screen_Launch.OnClick_WatchAd(src);
     }
 
-    void AdFinished(bool success, string error)
+    void Update()
     {
-        if (success)
-        {
-            GameState.Instance().mDemoLives = GameState.LIVES;
-            PurchaseInventorySave.SetInt("DemoLives", GameState.Instance().mDemoLives);
-            SaveGame.SetLong("lifeSaveTime", System.DateTime.Now.Ticks);
-            SaveGame.Save(false, false, false);
+        if (GameState.Instance().mDemoLives != mShownLives)
             ShowSelected();
-        }
-        else
-        {
-            NGUIManager.Instance().Dialog("Error", "Ads not available. Please wait 30 seconds...", DialogType.NO_BUTTONS, null, null, null);
-            StartCoroutine(WaitForFakeAd());
-        }
-    }
-
-    IEnumerator WaitForFakeAd()
-    {
-        yield return new WaitForSeconds(30f);
-        NGUIManager.Instance().DialogClose();
-        AdFinished(true, "");
     }
 
     public void OnClick_Leaderboard(GameObject src)

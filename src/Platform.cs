@@ -25,7 +25,6 @@ public static class Platform
     public static IEnumerator DoSaveLocal(Dictionary<string, object> data, System.Action onComplete) { return mPlatform.DoSaveLocal(data, onComplete); }
     public static IEnumerator DoLoadLocal(System.Action<SaveGame.SaveKeyValue[]> onComplete) { return mPlatform.DoLoadLocal(onComplete); }
 
-
     public static void DownloadUGCWorldInfos(WorldBrowseMode mode, System.Action<WorldInfo> onWorldInfoFetched) { mPlatform.DownloadUGCWorldInfos(mode, onWorldInfoFetched); }
     public static IEnumerator PrecacheWorldInfoDetails(WorldInfo info, System.Action<WorldInfo> onComplete) { return mPlatform.PrecacheWorldInfoDetails(info, onComplete); }
     public static List<Hashtable> GetButtonDataForWorldInfo(WorldInfo selectedWorld, WorldBrowseMode screenMode) { return mPlatform.GetButtonDataForWorldInfo(selectedWorld, screenMode); }

@@ -294,12 +294,16 @@ public class ComponentTests
     }
 
     [Fact]
-    public void WorldsScreen_ListsWorlds_BrowsesAndPlaysTheSelectedOne()
+    public void WorldsScreen_ListsWorlds_AdRestoresLives_BrowsesAndPlaysTheSelectedOne()
     {
         GameHost h = GameHost.Start(TestData.NewDir());
         NGUIScreen_Worlds worlds = NGUIManager.Instance().screen_Worlds;
+        PurchaseInventorySave.SetInt("DemoLives", 0, true);
+        GameState.Instance().SetupDemoLives();
         worlds.EnableScreenWithMode(WorldBrowseMode.Menu);
         h.Wait(0.1f);
+        Assert.True(h.Tap("Watch ad to Play")); // no lives left: the ad gives them back
+        h.Wait(1);
         string shown = h.Show().Replace("\r", "");
         foreach (string line in new[] { "name: Basic", "name: Apocalypse", "name: Labyrinth", "worldNameLabel: Basic", "label: PLAY", "label: LEADERBOARD" })
             Assert.Contains("  " + line + "\n", shown);
