@@ -32,6 +32,12 @@ public class AdManager : MonoBehaviour
         if (Application.internetReachability == NetworkReachability.NotReachable)
             return;
 
+        if (m_RewardBasedVideo != null)
+        {
+            LoadRewardedVideoAd();
+            return;
+        }
+
         const string appID = "ADMOB_APP_ID_PLACEHOLDER";
         REWARDED_AD = "ADMOB_REWARDED_AD_UNIT_ID_PLACEHOLDER";
         MobileAds.Initialize(appID);
@@ -71,6 +77,7 @@ public class AdManager : MonoBehaviour
 
     static void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs e)
     {
+        mLoadFailed = true;
         if (finishedCallback != null)
             finishedCallback(false, e.Message);
     }
@@ -88,16 +95,19 @@ public class AdManager : MonoBehaviour
     }
 
     private static bool mInitalized = false;
+    private static bool mLoadFailed = false;
 
     IEnumerator InitalizeThenPlayAd()
     {
+        mLoadFailed = false;
         InitAds();
-        while (!mInitalized)
+        while (!mInitalized && !mLoadFailed)
         {
             yield return null;
         }
         NGUIManager.Instance().DialogClose();
-        AdManager.ShowRewaredAd(AdManager.finishedCallback);
+        if (mInitalized)
+            AdManager.ShowRewaredAd(AdManager.finishedCallback);
     }
 
     public static void ShowRewaredAd(AdCallback callback)
@@ -128,7 +138,7 @@ public class AdManager : MonoBehaviour
 			return -1;
 
 		DateTime timeSinceLast = new DateTime(lastDate).AddHours(AD_RESET_TIME);
-		int hours = timeSinceLast.Hour - DateTime.Now.Hour;
+		int hours = (int)Math.Ceiling((timeSinceLast - DateTime.Now).TotalHours);
 		return hours;
 	}
 

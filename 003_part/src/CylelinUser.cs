@@ -97,6 +97,7 @@ public class CylelinUser : MonoBehaviour
         // hash bytes
         MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
         byte[] hashBytes = md5.ComputeHash(bytes);
+        md5.Dispose();
 
         // Convert the hash bytes to a string (base 16)
         string hashString = "";
@@ -182,7 +183,7 @@ public class CylelinUser : MonoBehaviour
     {
         filter = new
         {
-            worldId = worldId,
+            world_id = worldId,
             datecode = dateCode,
         };
 

@@ -18,6 +18,8 @@ public class GameEventEditor : ScriptableObject
 	static Color selectedEventColor = Color.gray;
 
     static Vector2 objectRefPickerOffset = Vector2.zero;
+    static Vector2 audioRefPickerOffset = Vector2.zero;
+    static Vector2 musicRefPickerOffset = Vector2.zero;
     static string SelectedColorPropertyTitle = "";
     static int SelectedColorPropertyArrayIndex = -1;
     static ColorSerialized colorPickerValue;
@@ -138,6 +140,9 @@ public class GameEventEditor : ScriptableObject
 
         // For example, a path of 5 with 3 panes gives beginIndex 2, drawing depths 2 to 4.
         int beginIndex = Mathf.Max(0, eventEditingPath.Count-maxPanesToDraw);
+
+        if (eventEditingPath.Count > eventEditorScrollPos.Length)
+            Array.Resize(ref eventEditorScrollPos, eventEditingPath.Count);
 
         GUI.Box(new Rect(0,0,w,h), "");
 
@@ -287,7 +292,7 @@ public class GameEventEditor : ScriptableObject
 
         AudioRef[] allClips = GameState.Instance().mAssetLibrary.mAudioClips;
         
-        GUILayout.BeginScrollView(Vector2.zero, GUILayout.Height(200));
+        audioRefPickerOffset = GUILayout.BeginScrollView(audioRefPickerOffset, GUILayout.Height(200));
 
         GUILayout.BeginVertical();
 
@@ -317,7 +322,7 @@ public class GameEventEditor : ScriptableObject
 
         AudioRef[] allClips = GameState.Instance().mAssetLibrary.mMusicClips;
         
-        GUILayout.BeginScrollView(Vector2.zero, GUILayout.Height(200));
+        musicRefPickerOffset = GUILayout.BeginScrollView(musicRefPickerOffset, GUILayout.Height(200));
 
         GUILayout.BeginVertical();
 
@@ -513,11 +518,11 @@ public class GameEventEditor : ScriptableObject
         SetPropertyStringValue(ctrlNameX, val, GUILayout.TextField(vx, GUILayout.MinWidth(60)));
 
         GUI.contentColor = Color.green * 2;
-        GUI.SetNextControlName(ctrlNameX + val.GetHashCode());
+        GUI.SetNextControlName(ctrlNameY + val.GetHashCode());
         SetPropertyStringValue(ctrlNameY, val, GUILayout.TextField(vy, GUILayout.MinWidth(60)));
 
         GUI.contentColor = Color.blue * 2;
-        GUI.SetNextControlName(ctrlNameX + val.GetHashCode());
+        GUI.SetNextControlName(ctrlNameZ + val.GetHashCode());
         SetPropertyStringValue(ctrlNameZ, val, GUILayout.TextField(vz, GUILayout.MinWidth(60)));
 
         GUI.color = Color.white;

@@ -284,13 +284,21 @@ public class GooglePlayPlatform : MonoBehaviour, IPlatform
         var gPlayID = leaderboardToGPlayIDs[forWorld.localFile.name];
 
         bool proceed = false;
+        bool submitted = false;
         Social.ReportScore(theScore, gPlayID, (bool success) => {
+            submitted = success;
             proceed = true;
         });
 
         while(proceed == false)
         {
             yield return null;
+        }
+
+        if (!submitted)
+        {
+            OnFail("Could not report the score");
+            yield break;
         }
 
         OnCompleteSubmit();

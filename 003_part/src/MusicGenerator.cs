@@ -67,7 +67,7 @@ public class MusicGenerator : MonoBehaviour {
 			FadeMusic(0.2f, 5f, 1);
 		}
 		if ((state != CurrentGameState.GS_Playing) && (state != CurrentGameState.GS_GameOver)) {
-			FadeMusic(0.0f, 0.5f, 0);
+			FadeMusic(0.0f, 0.5f, 2);
 			FadeMusic(0.0f, 0.5f, 1);
 		}
 	}
@@ -113,6 +113,7 @@ public class MusicGenerator : MonoBehaviour {
 			float gridsize = SpawnPatternUtils.mGridSize;
 			float currentGridPos = (int)(p.transform.position.x / gridsize) * gridsize;
 			ProcessPlayerMovement(mLastPlayerPos, p.transform.position, p.transform.position.x - currentGridPos, gridsize);
+			mLastPlayerPos = p.transform.position;
 		}
 	}
 
@@ -341,6 +342,6 @@ public class MusicGenerator : MonoBehaviour {
 
 	public void PlayOneShotFX(AudioClip clip, AudioSource source, float volume = 1.0f) {
 		source.volume = volume * SFXVolume;
-		source.PlayOneShot(clip, volume);
+		source.PlayOneShot(clip);
 	}
 }

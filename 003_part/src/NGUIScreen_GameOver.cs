@@ -437,7 +437,7 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 			string.Format(msg, mPlayer.Score());
 			return;
 		}
-		int num = UnityEngine.Random.Range(0, 2);
+		int num = UnityEngine.Random.Range(0, 3);
 		string arg = string.Empty;
 		string arg2 = string.Empty;
 		if (!string.IsNullOrEmpty(mPlayer.DeathMethod))
@@ -583,6 +583,7 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 			this.m_RoundTrisParent.gameObject.SetActive(true);
 			this.m_RoundTrisParent.gameObject.SendMessage("OnPress", true);
 			this.m_RoundTrisCounter.text = "tri-emoticon:0";
+			this.m_TriCountUpCurrentValue = 0;
 			yield return new WaitForSeconds(0.75f);
 			float triCountUpTime = 0.75f;
 			int total = p.roundStats.trisCollected;
@@ -681,6 +682,7 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 			{
 				AudioSource fxGenerator = Camera.main.GetComponent<AudioSource>();
 				this.ThePlayer().MusicGenerator().PlayOneShotFX(this.m_TriCountUpSound, fxGenerator, 1f);
+				timeSinceSound = 0f;
 			}
 			yield return null;
 			timeLeft -= Time.deltaTime;

@@ -107,7 +107,7 @@ public class NGUIScreen_GenericDialog : NGUIScreen_Base
 
     public void DoDialogWithInput(string title, string message, bool showOK, bool showCancel, StringDialogMessageValidate onOK, GenericDialogMessage onCancel)
 	{
-		DialogType type = (showCancel ? DialogType.OK_CANCEL : DialogType.OK); 
+		DialogType type = showOK ? (showCancel ? DialogType.OK_CANCEL : DialogType.OK) : (showCancel ? DialogType.CANCEL : DialogType.NO_BUTTONS); 
 		DoDialog(title, message, type, null, onCancel, null);
 		inputBox.gameObject.SetActive(true);
 		inputPrompt.gameObject.SetActive(true);

@@ -329,6 +329,7 @@ public class NGUIScreen_Launch : NGUIScreen_Base, LatestNewsListener
             UIButtonKeys gamerNameBtn = (UIButtonKeys)modeList.transform.GetChild(modeList.transform.childCount - 1).GetComponent<UIButtonKeys>();
             gamerNameBtn.onDown = gamerTextBtnKeys.gameObject;
             gamerTextBtnKeys.onUp = gamerNameBtn.gameObject;
+            UIEventListener.Get(gamerTextBtnKeys.gameObject).onClick -= Platform.OnProfileClicked;
             UIEventListener.Get(gamerTextBtnKeys.gameObject).onClick += Platform.OnProfileClicked;
         }
     }
@@ -493,12 +494,16 @@ public class NGUIScreen_Launch : NGUIScreen_Base, LatestNewsListener
 		string productInfo = "";
 
         Debug.Log("Getting Bundle Version...");
-        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        int versionNumber = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity")
-            .Call<AndroidJavaObject>("getPackageManager")
-            .Call<AndroidJavaObject>("getPackageInfo", Application.identifier, 0)
-            .Get<int>("versionCode");
-        productInfo = "(build " + versionNumber + ")";
+#if UNITY_ANDROID && !UNITY_EDITOR
+        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+        using (AndroidJavaObject packageManager = activity.Call<AndroidJavaObject>("getPackageManager"))
+        using (AndroidJavaObject packageInfo = packageManager.Call<AndroidJavaObject>("getPackageInfo", Application.identifier, 0))
+        {
+            int versionNumber = packageInfo.Get<int>("versionCode");
+            productInfo = "(build " + versionNumber + ")";
+        }
+#endif
 
         statusLabel.text = statusOutput + " Version:" + version + productInfo;
 	}
@@ -619,6 +624,7 @@ public class NGUIScreen_Launch : NGUIScreen_Base, LatestNewsListener
                         DialogType.OK, null, null, null);
             }
         }
+        www.Dispose();
         yield return null;
     }
 

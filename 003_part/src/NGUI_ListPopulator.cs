@@ -224,7 +224,7 @@ public class NGUI_ListPopulator : MonoBehaviour
             Transform root = prefab.transform;
             foreach (ListItemLookup item in itemLookupTable)
             {
-                if (item.objectLink && item.objectLink.transform.IsChildOf(root))
+                if (item.objectLink && item.objectLink.transform.IsChildOf(root) && item.objectLink.transform != root)
                 {
                     Transform finder = item.objectLink.transform.parent;
                     string path = item.objectLink.name;
@@ -280,7 +280,7 @@ public class NGUI_ListPopulator : MonoBehaviour
         if (data is string)
         {
             string stringData = data as string;
-            if (stringData.Length > 5 && stringData.Substring(0, 5).Contains("http:"))
+            if (stringData.Length > 5 && (stringData.StartsWith("http:") || stringData.StartsWith("https:")))
             {
                 if (GameState.Instance()) //connect to remote source to grab data
                     GameState.Instance().StartCoroutine(FetchRemoteData(objectInstance, stringData));
@@ -321,6 +321,7 @@ public class NGUI_ListPopulator : MonoBehaviour
         if (widgetObj == null)
         {
             Debug.Log("Tried to fetch remote data with null object");
+            www.Dispose();
             yield break;
         }
 
@@ -337,5 +338,6 @@ public class NGUI_ListPopulator : MonoBehaviour
         {
             Debug.Log("Couldn't find remote data at: " + dataURL);
         }
+        www.Dispose();
     }
 }

@@ -52,7 +52,7 @@ public class NotificationManager : MonoBehaviour {
 			var skip = false;
 			var now = DateTime.Now;
 			var newTime = new DateTime(now.Year, now.Month, now.Day, entry.mDesiredHour, 0, 0);
-			var timeToResetHours = (GameState.Instance().m_GlobalResetTime - newTime).Hours;
+			var timeToResetHours = (GameState.Instance().m_GlobalResetTime - newTime).TotalHours;
 		
 			switch (entry.mId) {
 			case NotificationID.NEXTDAY_REMINDER:
@@ -78,7 +78,7 @@ public class NotificationManager : MonoBehaviour {
 
 			if (!skip) {
 				var delta = newTime - DateTime.Now;
-				LocalNotification.SendNotification((int)entry.mId, delta, entry.mTitle, entry.mMessage, new Color(16f, 44f, 93f), false, false, true, "", null, "default");
+				LocalNotification.SendNotification((int)entry.mId, delta, entry.mTitle, entry.mMessage, new Color(16f / 255f, 44f / 255f, 93f / 255f), false, false, true, "", null, "default");
 			}
 		}
 	}
@@ -122,5 +122,11 @@ public class NotificationManager : MonoBehaviour {
 		else {
 			Debug.Log("INTENT: None specified");
 		}
+		if (null != bundle) {
+			bundle.Dispose();
+		}
+		mIntent.Dispose();
+		thisUnityPlayerActivity.Dispose();
+		thisClassUnityPlayer.Dispose();
 	}
 }

@@ -73,7 +73,7 @@ public class UserWorldPortal : SpawnObjectScriptBase
         portalCollider.enabled = shouldSpawnPortal && portalUnlocked;
         portalCore.SetActive(shouldSpawnPortal && portalUnlocked);
 
-        if(shouldSpawnPortal)
+        if(shouldSpawnPortal && game && game.mPlayer)
         {
             // This distance is shared by all portals until ResetRound clears it.
             lastSpawnDistance = GameState.Instance().mPlayer.Distance();

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         static AndroidJavaObject mIntent;
         static int mIntentSerial = -1;
@@ -34,6 +34,9 @@ namespace UnityEngine
         }
 
         public override string ToString() { return mKind; }
+
+        // No Java reference is held on the stand-in device, so there is nothing to release.
+        public void Dispose() { }
 
         public T GetStatic<T>(string fieldName) { return Get<T>(fieldName); }
 

@@ -74,7 +74,7 @@ namespace UnityEngine
         public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", mFields)); } }
     }
 
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         WebCall mCall;
 
@@ -86,6 +86,7 @@ namespace UnityEngine
         public byte[] bytes { get { return mCall.Done.data ?? new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { return error == null ? new Texture2D(8, 8) : null; } }
+        public void Dispose() { mCall = null; }
     }
 }
 
@@ -105,7 +106,7 @@ namespace UnityEngine.Networking
         public override bool isDone { get { return mRequest.isDone; } }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public string url, method;
         public DownloadHandler downloadHandler = new DownloadHandlerBuffer();
@@ -139,5 +140,6 @@ namespace UnityEngine.Networking
 
         public bool isNetworkError { get { return isDone && mCall.networkError; } }
         public string error { get { return isDone ? mCall.error : null; } }
+        public void Dispose() { mCall = null; }
     }
 }
