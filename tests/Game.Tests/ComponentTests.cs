@@ -50,6 +50,15 @@ public class ComponentTests
         Assert.Same(child, root.GetSelectedChild());
         draw();
         Assert.DoesNotContain("Button:<-Back", IMGUIHost.Controls);
+
+        GameEventBase deepest = child; // a path of seven levels, more than the five first scroll offsets
+        for (int level = 2; level < 7; level++)
+        {
+            deepest.SetSelectedChild(deepest.children.IndexOf(deepest.AddChild(typeof(GameEventGroup))));
+            deepest = deepest.GetSelectedChild();
+        }
+        draw();
+        Assert.Equal(2, Count("Button:Add Event"));
     }
 
     [Fact]

@@ -156,6 +156,17 @@ public class LaunchTests
     }
 
     [Fact]
+    public void ProfileButtonKeepsOneClickHandlerAsTheMenuUpdates()
+    {
+        Started();
+        NGUIScreen_Launch launch = NGUIManager.Instance().screen_Launch;
+        launch.gamerTextBtnKeys.gameObject.SetActive(true);
+        launch.UpdateMenuButtons();
+        launch.UpdateMenuButtons();
+        Assert.Single(UIEventListener.Get(launch.gamerTextBtnKeys.gameObject).onClick.GetInvocationList());
+    }
+
+    [Fact]
     public void ScreenHighlightShowsItsHintUntilTapped()
     {
         GameHost h = Started();

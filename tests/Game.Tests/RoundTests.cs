@@ -272,6 +272,51 @@ public class RoundTests
         Assert.Equal(Game.mPlayer.Score(), SaveGame.GetLong(key));
     }
 
+    // Game over counts the round's tris up from zero every round, with the count-up sound at intervals.
+    [Fact]
+    public void GameOverTriCountUp_FromZeroEachRound_SoundAtIntervals()
+    {
+        GameHost h = Start();
+        NGUIScreen_GameOver screen = UI.screen_GameOver;
+        screen.m_TriCountUpSound = AudioClip.Create("countup", 4410, 1, 44100, false);
+        Assert.True(h.Tap("PLAY"));
+        Game.AddTris(500, "test", false);
+        CrashAndWaitForButtons(h);
+        Assert.True(h.Tap("PlayAgainBtn"));
+        Game.AddTris(5, "test", false);
+        h.Hold(KeyCode.LeftArrow, 10);
+        Assert.True(h.Tap("HighlightLabel")); // the second round's tasks hint
+        int mark = h.Output.Length;
+
+        var counted = new System.Collections.Generic.List<int>();
+        for (int frame = 0; frame < 600; frame++)
+        {
+            EngineHost.Frame();
+            string text = screen.m_RoundTrisCounter.text;
+            if (counted.Count > 0 || text == "tri-emoticon:0")
+            {
+                counted.Add(int.Parse(Regex.Replace(text, "[^0-9]", "")));
+            }
+        }
+        Assert.Equal(Game.roundStats.trisCollected, counted.Last());
+        Assert.Equal(Enumerable.Range(0, counted.Last() + 1), counted.Distinct()); // up from zero, not from the last round's total
+        float countUpTime = System.Math.Min(counted.Last() * 0.1f, 0.75f);
+        Assert.InRange(Regex.Matches(Since(h, mark), "plays countup once").Count, 1, countUpTime / screen.m_TriCountUpSoundDelay + 1);
+    }
+
+    // A portal spawned with no player in the game is shown, as the rules say, and keeps its spacing mark.
+    [Fact]
+    public void PortalSpawn_WithNoPlayer_IsShown()
+    {
+        Start();
+        Assert.Null(Game.mPlayer);
+        GameObject prefab = Game.mAssetLibrary.mSpawnables.First(s => s.prefab.GetComponent<UserWorldPortal>()).prefab;
+        UserWorldPortal portal = ((GameObject)Object.Instantiate(prefab)).GetComponent<UserWorldPortal>();
+
+        portal.OnSpawnedInWorld();
+        Assert.True(portal.portalObject.activeSelf);
+    }
+
     // A chunk takes a pattern of its stage's window, unless the last pattern names its next one.
     [Fact]
     public void SpawnPatterns_PickedByStageWindow_ThenChained()

@@ -180,12 +180,14 @@ public class SaveAndPlatformTests
     }
 
     [Theory]
-    [InlineData(NID.NEXTDAY_REMINDER, false)]
-    [InlineData(NID.NEXTDAY_REMINDER, true)]
-    [InlineData(NID.DAILY_CHALLENGE, false)]
-    [InlineData(NID.DAILY_CHALLENGE, true)]
-    public void ScheduleNotifications_HoursAndSkips(NID id, bool nearReset)
+    [InlineData(NID.NEXTDAY_REMINDER, 12)]
+    [InlineData(NID.NEXTDAY_REMINDER, 1)]
+    [InlineData(NID.NEXTDAY_REMINDER, 25)]
+    [InlineData(NID.DAILY_CHALLENGE, 12)]
+    [InlineData(NID.DAILY_CHALLENGE, 1)]
+    public void ScheduleNotifications_HoursAndSkips(NID id, int resetAfterHours)
     {
+        bool nearReset = resetAfterHours < 2;
         GameHost h = GameHost.Start(TestData.NewDir());
         var manager = UnityEngine.Object.FindObjectOfType<NotificationManager>();
         NotificationManager.CancelNotification(NID.NEXTDAY_REMINDER);
@@ -194,7 +196,7 @@ public class SaveAndPlatformTests
         {
             // NEXTDAY: the next day, 3 h earlier near the reset; DAILY: today, 2 h before a near reset, not within the hour.
             DateTime desired = DateTime.Today.AddHours(hour);
-            h.Game.m_GlobalResetTime = desired.AddHours(nearReset ? 1 : 12);
+            h.Game.m_GlobalResetTime = desired.AddHours(resetAfterHours);
             DateTime at = id == NID.NEXTDAY_REMINDER ? desired.AddDays(1).AddHours(nearReset ? -3 : 0) : desired.AddHours(nearReset ? -1 : 0);
             bool skip = at.Hour < 8 || at.Hour > 21 || (id == NID.DAILY_CHALLENGE && at < DateTime.Now.AddHours(1));
             NotificationManager.RequestNotification(id, hour, "T", "M");

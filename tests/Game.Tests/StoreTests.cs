@@ -92,15 +92,14 @@ public class StoreTests
         Assert.Equal(50, Game.GetTriCount());
         string shown = Show(h);
         Assert.Contains("  m_TriCount: tri-emoticon 50\n", shown);
-        // The cooldown is counted in hours of the day as AdManager writes it (2 but late in the evening).
-        int hours = AdManager.CanWatchAdForTris();
-        Assert.Contains("  item_name: Free Tris\n  item_desc: Watch an ad for 50 tris\n  item_cost: " + (hours > 0 ? hours + " hr" : "Watch Ad") + "\n", shown);
-        if (hours > 0)
-        {
-            h.Tap("Free Tris"); // cooling down: no ad, no tris
-            h.Wait(1);
-            Assert.Equal(50, Game.GetTriCount());
-        }
+        Assert.Contains("  item_name: Free Tris\n  item_desc: Watch an ad for 50 tris\n  item_cost: 2 hr\n", shown);
+        h.Tap("Free Tris"); // cooling down: no ad, no tris
+        h.Wait(1);
+        Assert.Equal(50, Game.GetTriCount());
+
+        // An ad watched a day ago (at this hour of the day) has cooled down.
+        SaveGame.SetLong("lastAdForTri", System.DateTime.Now.AddDays(-1).Ticks);
+        Assert.True(AdManager.CanWatchAdForTris() <= 0);
     }
 
     // The test pays, by its own code, by handing IAPManager the purchase as the store would (before the
@@ -191,6 +190,24 @@ public class StoreTests
             Advertisement.viewerAction = ShowResult.Finished;
         }
         Assert.Equal(answer, got);
+    }
+
+    // A rewarded ad whose load fails closes its loading dialog; asked again, it answers once.
+    [Fact]
+    public void RewardedAd_LoadFails_DialogClosesAndEachRequestAnswersOnce()
+    {
+        GameHost h = GameHost.Start(TestData.NewDir());
+        int answers = 0;
+        for (int request = 1; request <= 2; request++)
+        {
+            h.Net(true);
+            AdManager.ShowRewaredAd((success, error) => { answers++; Assert.Equal("Network Error", error); });
+            Assert.True(UI.DialogIsActive());
+            h.Net(false);
+            h.Wait(1);
+            Assert.Equal(request, answers);
+            Assert.False(UI.DialogIsActive());
+        }
     }
 
     // The launch screen's ad restores the lives; offline the code's own 30 second wait does.
