@@ -304,7 +304,7 @@ public class RoundTests
         Assert.InRange(Regex.Matches(Since(h, mark), "plays countup once").Count, 1, countUpTime / screen.m_TriCountUpSoundDelay + 1);
     }
 
-    // A portal spawned with no player in the game is shown, as the rules say, and keeps its spacing mark.
+    // A portal spawned with no player in the game is shown, as the rules say, without reading the missing player.
     [Fact]
     public void PortalSpawn_WithNoPlayer_IsShown()
     {
