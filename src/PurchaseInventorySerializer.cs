@@ -15,17 +15,17 @@ public sealed class PurchaseInventorySerializer : TypeModel
 		Dictionary<string, string> stringValues = obj.stringValues;
 		if (stringValues != null)
 		{
-			foreach (KeyValuePair<string, string> keyValuePair in stringValues)
+			foreach (KeyValuePair<string, string> entry in stringValues)
 			{
 				ProtoWriter.WriteFieldHeader(1, WireType.String, writer);
 				SubItemToken token = ProtoWriter.StartSubItem(null, writer);
-				string key = keyValuePair.Key;
+				string key = entry.Key;
 				if (key != null && key != "")
 				{
 					ProtoWriter.WriteFieldHeader(1, WireType.String, writer);
 					ProtoWriter.WriteString(key, writer);
 				}
-				string value = keyValuePair.Value;
+				string value = entry.Value;
 				if (value != null && value != "")
 				{
 					ProtoWriter.WriteFieldHeader(2, WireType.String, writer);
@@ -37,23 +37,23 @@ public sealed class PurchaseInventorySerializer : TypeModel
 		Dictionary<string, int> intValues = obj.intValues;
 		if (intValues != null)
 		{
-			foreach (KeyValuePair<string, int> keyValuePair2 in intValues)
+			foreach (KeyValuePair<string, int> entry in intValues)
 			{
 				ProtoWriter.WriteFieldHeader(2, WireType.String, writer);
-				SubItemToken token2 = ProtoWriter.StartSubItem(null, writer);
-				string key2 = keyValuePair2.Key;
-				if (key2 != null && key2 != "")
+				SubItemToken token = ProtoWriter.StartSubItem(null, writer);
+				string key = entry.Key;
+				if (key != null && key != "")
 				{
 					ProtoWriter.WriteFieldHeader(1, WireType.String, writer);
-					ProtoWriter.WriteString(key2, writer);
+					ProtoWriter.WriteString(key, writer);
 				}
-				int value2 = keyValuePair2.Value;
-				if (value2 != 0)
+				int value = entry.Value;
+				if (value != 0)
 				{
 					ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
-					ProtoWriter.WriteInt32(value2, writer);
+					ProtoWriter.WriteInt32(value, writer);
 				}
-				ProtoWriter.EndSubItem(token2, writer);
+				ProtoWriter.EndSubItem(token, writer);
 			}
 		}
 		ProtoWriter.AppendExtensionData(obj, writer);
@@ -61,12 +61,12 @@ public sealed class PurchaseInventorySerializer : TypeModel
 
 	private static PurchaseInventory Read(PurchaseInventory obj, ProtoReader reader)
 	{
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			if (num != 1)
+			if (fieldNumber != 1)
 			{
-				if (num != 2)
+				if (fieldNumber != 2)
 				{
 					if (obj == null)
 					{
@@ -80,28 +80,28 @@ public sealed class PurchaseInventorySerializer : TypeModel
 				{
 					if (obj == null)
 					{
-						PurchaseInventory purchaseInventory2 = new PurchaseInventory();
-						ProtoReader.NoteObject(purchaseInventory2, reader);
-						obj = purchaseInventory2;
+						PurchaseInventory purchaseInventory = new PurchaseInventory();
+						ProtoReader.NoteObject(purchaseInventory, reader);
+						obj = purchaseInventory;
 					}
-					Dictionary<string, int> dictionary = obj.intValues ?? new Dictionary<string, int>();
+					Dictionary<string, int> intValues = obj.intValues ?? new Dictionary<string, int>();
 					do
 					{
 						string key = "";
-						int num2 = 0;
+						int value = 0;
 						SubItemToken token = ProtoReader.StartSubItem(reader);
-						int num3;
-						while ((num3 = reader.ReadFieldHeader()) > 0)
+						int entryFieldNumber;
+						while ((entryFieldNumber = reader.ReadFieldHeader()) > 0)
 						{
-							if (num3 != 1)
+							if (entryFieldNumber != 1)
 							{
-								if (num3 != 2)
+								if (entryFieldNumber != 2)
 								{
 									reader.SkipField();
 								}
 								else
 								{
-									num2 = reader.ReadInt32();
+									value = reader.ReadInt32();
 								}
 							}
 							else
@@ -110,7 +110,7 @@ public sealed class PurchaseInventorySerializer : TypeModel
 							}
 						}
 						ProtoReader.EndSubItem(token, reader);
-						dictionary[key] = num2;
+						intValues[key] = value;
 					}
 					while (reader.TryReadFieldHeader(2));
 				}
@@ -119,46 +119,46 @@ public sealed class PurchaseInventorySerializer : TypeModel
 			{
 				if (obj == null)
 				{
-					PurchaseInventory purchaseInventory3 = new PurchaseInventory();
-					ProtoReader.NoteObject(purchaseInventory3, reader);
-					obj = purchaseInventory3;
+					PurchaseInventory purchaseInventory = new PurchaseInventory();
+					ProtoReader.NoteObject(purchaseInventory, reader);
+					obj = purchaseInventory;
 				}
-				Dictionary<string, string> dictionary2 = obj.stringValues ?? new Dictionary<string, string>();
+				Dictionary<string, string> stringValues = obj.stringValues ?? new Dictionary<string, string>();
 				do
 				{
-					string key2 = "";
-					string text = "";
-					SubItemToken token2 = ProtoReader.StartSubItem(reader);
-					int num4;
-					while ((num4 = reader.ReadFieldHeader()) > 0)
+					string key = "";
+					string value = "";
+					SubItemToken token = ProtoReader.StartSubItem(reader);
+					int entryFieldNumber;
+					while ((entryFieldNumber = reader.ReadFieldHeader()) > 0)
 					{
-						if (num4 != 1)
+						if (entryFieldNumber != 1)
 						{
-							if (num4 != 2)
+							if (entryFieldNumber != 2)
 							{
 								reader.SkipField();
 							}
 							else
 							{
-								text = reader.ReadString();
+								value = reader.ReadString();
 							}
 						}
 						else
 						{
-							key2 = reader.ReadString();
+							key = reader.ReadString();
 						}
 					}
-					ProtoReader.EndSubItem(token2, reader);
-					dictionary2[key2] = text;
+					ProtoReader.EndSubItem(token, reader);
+					stringValues[key] = value;
 				}
 				while (reader.TryReadFieldHeader(1));
 			}
 		}
 		if (obj == null)
 		{
-			PurchaseInventory purchaseInventory4 = new PurchaseInventory();
-			ProtoReader.NoteObject(purchaseInventory4, reader);
-			obj = purchaseInventory4;
+			PurchaseInventory purchaseInventory = new PurchaseInventory();
+			ProtoReader.NoteObject(purchaseInventory, reader);
+			obj = purchaseInventory;
 		}
 		return obj;
 	}
