@@ -17,9 +17,9 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		{
 			return;
 		}
-		int num = GameState.Instance().GetTriCount();
-		num -= this.ThePlayer().roundStats.trisCollected;
-		this.totalTris.text = "tri-emoticon " + num.ToString("n0");
+		int trisBeforeRound = GameState.Instance().GetTriCount();
+		trisBeforeRound -= this.ThePlayer().roundStats.trisCollected;
+		this.totalTris.text = "tri-emoticon " + trisBeforeRound.ToString("n0");
 		
 		base.StopCoroutine("CalculateRankDelayed");
 		this.shareBtn.SetActive(false);
@@ -27,12 +27,12 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		if (!this.initialized)
 		{
 			this.initialized = true;
-			UIEventListener uieventListener = UIEventListener.Get(this.leaderboardBtn);
-			uieventListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uieventListener.onClick, new UIEventListener.VoidDelegate(this.onClickGameOver_GotoLeaderboards));
-			UIEventListener uieventListener2 = UIEventListener.Get(this.shareBtn);
-			uieventListener2.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uieventListener2.onClick, new UIEventListener.VoidDelegate(this.onClickGameOver_Share));
-			UIEventListener uieventListener3 = UIEventListener.Get(this.fullVersionBtn);
-			uieventListener3.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uieventListener3.onClick, new UIEventListener.VoidDelegate(this.onClickFullVersion));
+			UIEventListener leaderboardListener = UIEventListener.Get(this.leaderboardBtn);
+			leaderboardListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(leaderboardListener.onClick, new UIEventListener.VoidDelegate(this.onClickGameOver_GotoLeaderboards));
+			UIEventListener shareListener = UIEventListener.Get(this.shareBtn);
+			shareListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(shareListener.onClick, new UIEventListener.VoidDelegate(this.onClickGameOver_Share));
+			UIEventListener fullVersionListener = UIEventListener.Get(this.fullVersionBtn);
+			fullVersionListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(fullVersionListener.onClick, new UIEventListener.VoidDelegate(this.onClickFullVersion));
 		}
 		if (!IAPManager.IsLimitedDemo())
 		{
@@ -134,10 +134,10 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 
 	private void Update()
 	{
-		string text = string.Empty;
-		if (NGUIScreen_Leaderboards.GetCountdownText(out text))
+		string countdownText = string.Empty;
+		if (NGUIScreen_Leaderboards.GetCountdownText(out countdownText))
 		{
-			this.countdownLabel.text = "World Reset: " + text;
+			this.countdownLabel.text = "World Reset: " + countdownText;
 		}
 		else
 		{
@@ -265,8 +265,7 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 	// Token: 0x0600108F RID: 4239 RVA: 0x0000EC34 File Offset: 0x0000CE34
 	private void OnScoreUpload()
 	{
-		string text = "Submitted Score. Calculating Rank...";
-		this.SetRankLabelText(text, false);
+		this.SetRankLabelText("Submitted Score. Calculating Rank...", false);
 	}
 
 	// Token: 0x06001090 RID: 4240 RVA: 0x0000EC54 File Offset: 0x0000CE54
@@ -274,8 +273,7 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 	{
 		if (rank > 0)
 		{
-			string text = "Daily Rank: ";
-			this.SetRankLabelText(text + rank.ToString("n0"), false);
+			this.SetRankLabelText("Daily Rank: " + rank.ToString("n0"), false);
 		}
 		else
 		{
@@ -299,8 +297,7 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		GameState gameState = this.Game();
 		if (Platform.IsInitialized() && gameState.ShouldSubmitHighscore())
 		{
-			string text = "Submitting Score...";
-			this.SetRankLabelText(text, true);
+			this.SetRankLabelText("Submitting Score...", true);
 			this.Game().StartCoroutine(Platform.SubmitScore(gameState.currentMasterWorldInfo, gameState.mPlayer.Score(), new Action(this.OnScoreUpload), new Action<int>(this.OnRankCalculated), new Action<string>(this.OnScoreUploadFailed)));
 		}
 		else
@@ -437,29 +434,29 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 			string.Format(msg, mPlayer.Score());
 			return;
 		}
-		int num = UnityEngine.Random.Range(0, 3);
-		string arg = string.Empty;
-		string arg2 = string.Empty;
+		int messageType = UnityEngine.Random.Range(0, 3);
+		string statText = string.Empty;
+		string deathMethodText = string.Empty;
 		if (!string.IsNullOrEmpty(mPlayer.DeathMethod))
 		{
-			arg2 = string.Format(StringManager.GetString("social_MethodofDeath", true), mPlayer.DeathMethod);
+			deathMethodText = string.Format(StringManager.GetString("social_MethodofDeath", true), mPlayer.DeathMethod);
 		}
-		switch (num)
+		switch (messageType)
 		{
 		case 0:
 			msg = StringManager.GetString("social_TimeBased", true);
-			arg = mPlayer.LatestRoundTime().ToString() + " " + StringManager.GetString("social_Seconds", true);
+			statText = mPlayer.LatestRoundTime().ToString() + " " + StringManager.GetString("social_Seconds", true);
 			break;
 		case 1:
 			msg = StringManager.GetString("social_RegionBased", true);
-			arg = mPlayer.Stage().ToString();
+			statText = mPlayer.Stage().ToString();
 			break;
 		case 2:
 			msg = StringManager.GetString("social_ScoreBased", true);
-			arg = mPlayer.Score().ToString();
+			statText = mPlayer.Score().ToString();
 			break;
 		}
-		string.Format(msg, arg, arg2);
+		string.Format(msg, statText, deathMethodText);
 	}
 
 	// Token: 0x0600109E RID: 4254 RVA: 0x0000F039 File Offset: 0x0000D239
@@ -482,9 +479,9 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 	public void UpdateRoundStatsScreen(GameState game)
 	{
 		Player player = (!game) ? null : game.mPlayer;
-		long num = (!player) ? 12121212L : player.Score();
-		NGUIManager.UpdateLabel("ScoreLabel", num.ToString("n0") ?? "");
-		base.StartCoroutine(this.DoScoreCountUp(0f, 2f, num));
+		long score = (!player) ? 12121212L : player.Score();
+		NGUIManager.UpdateLabel("ScoreLabel", score.ToString("n0") ?? "");
+		base.StartCoroutine(this.DoScoreCountUp(0f, 2f, score));
 		if (player)
 		{
 			this.endGameStats = new string[5];
@@ -495,13 +492,13 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 			this.endGameStats[4] = "Distance Traveled: " + ((int)player.Distance()).ToString("n0");
 			this.specialOfferText = new string[2];
 			this.fullVersionLabel.text = "*Unlimited heart-emoticon\n*Bonus! tri-emoticon500\n" + IAPManager.GetProductPriceString(IAPManager.FULLVERSION_PRODUCTID);
-			string text = string.Empty;
+			string bannerText = string.Empty;
 			if (this.gotNewHighScore)
 			{
-				text = "NEW HIGHSCORE";
+				bannerText = "NEW HIGHSCORE";
 				NGUIManager.ActivateCodeEvent("DoHighscoreAnim");
 			}
-			this.highscoreBanner.text = text;
+			this.highscoreBanner.text = bannerText;
 		}
 		else
 		{
@@ -602,8 +599,8 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 			}
 			if (gotACollectible && DailyCollectibles.GetCollectibleCountForToday() == DailyCollectibles.NUM_COLLECTIBLES)
 			{
-				int amount2 = DailyCollectibles.COMPLETION_REWARD_AMOUNT;
-				total += amount2;
+				int completionAmount = DailyCollectibles.COMPLETION_REWARD_AMOUNT;
+				total += completionAmount;
 				this.objectivesPanel.StartCoroutine(this.objectivesPanel.DoCompleteDailyRewardFlash(0, 0f));
 				this.objectivesPanel.StartCoroutine(this.objectivesPanel.DoCompleteDailyRewardFlash(1, 0.3f));
 				this.objectivesPanel.StartCoroutine(this.objectivesPanel.DoCompleteDailyRewardFlash(2, 0.6f));
@@ -615,14 +612,14 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 					"+",
 					this.m_DailyRewardEmoticons[2],
 					": ",
-					amount2
+					completionAmount
 				}), 1.5f, triCountUpTime));
 			}
 			if (p.roundStats.levelUpTriRewardTotal > 0)
 			{
-				int amount3 = p.roundStats.levelUpTriRewardTotal;
-				total += amount3;
-				yield return base.StartCoroutine(this.DoFloatExtraTrisMessage(total, "Leveled up: " + amount3, 1f, triCountUpTime));
+				int levelUpAmount = p.roundStats.levelUpTriRewardTotal;
+				total += levelUpAmount;
+				yield return base.StartCoroutine(this.DoFloatExtraTrisMessage(total, "Leveled up: " + levelUpAmount, 1f, triCountUpTime));
 			}
 			if (IAPManager.IsTriDoublerEnabled())
 			{
@@ -654,11 +651,11 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield return new WaitForSeconds(holdTime);
 		newObj.SendMessage("OnPress", true);
 		yield return new WaitForSeconds(0.25f);
-		float num = Math.Min((float)(newTriCount - this.m_TriCountUpCurrentValue) * 0.1f, countUpTimeMax);
-		this.CountUpTrisOnLabel(this.m_RoundTrisCounter, this.m_TriCountUpCurrentValue, newTriCount, num);
+		float countUpTime = Math.Min((float)(newTriCount - this.m_TriCountUpCurrentValue) * 0.1f, countUpTimeMax);
+		this.CountUpTrisOnLabel(this.m_RoundTrisCounter, this.m_TriCountUpCurrentValue, newTriCount, countUpTime);
 		this.m_TriCountUpCurrentValue = newTriCount;
 		this.m_RoundTrisCounter.SendMessage("OnClick");
-		yield return new WaitForSeconds(num);
+		yield return new WaitForSeconds(countUpTime);
 		yield break;
 	}
 
@@ -743,17 +740,17 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 			yield return base.StartCoroutine(this.objectivesPanel.DoCompleteObjectives());
 			this.objectivesPanel.DoSwapObjectives();
 			yield return base.StartCoroutine(this.WaitForTriCountUp());
-			int num = player.Stats().Level;
+			int endLevel = player.Stats().Level;
 			player.StatsLogic().SaveToDisk(player.Stats(), true);
-			if (num > 1)
+			if (endLevel > 1)
 			{
 				yield return base.StartCoroutine(this.DoStoreHint());
 			}
-			if (num >= 5 && startLevel < 5)
+			if (endLevel >= 5 && startLevel < 5)
 			{
 				yield return base.StartCoroutine(this.DoAssignAbilitiesHint());
 			}
-			if (num > 2)
+			if (endLevel > 2)
 			{
 				yield return base.StartCoroutine(this.DoDailyChallengeHint());
 			}
@@ -764,13 +761,13 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 			this.configureShipBtn.SetActive(true);
 			this.SetRankLabelText("Current Rank: #9", false);
 		}
-		bool flag = SaveGame.GetInt("WarnedLowFPS", 0) != 0;
-		int @int = SaveGame.GetInt("Quality", 0);
-		if (player && player.roundStats.m_MeasuredFramerate < 45f && @int == 0 && !flag)
+		bool warnedLowFPS = SaveGame.GetInt("WarnedLowFPS", 0) != 0;
+		int quality = SaveGame.GetInt("Quality", 0);
+		if (player && player.roundStats.m_MeasuredFramerate < 45f && quality == 0 && !warnedLowFPS)
 		{
 			NGUIManager.Instance().Dialog("Low Framerate", "We've detected a low framerate.\n\nEnable Optimized Mode (recommended)?\n\nNote: You can change this setting on the options screen any time.", DialogType.YES_NO, new GenericDialogMessage(GameState.Instance().OnClickOKLowQuality), null, new GenericDialogMessage(GameState.Instance().OnDeclineLowQuality));
 			CylelinAnalytics.SendEvent("show_low_quality_dialog");
-			flag = true;
+			warnedLowFPS = true;
 			SaveGame.SetInt("WarnedLowFPS", 1);
 		}
 		this.mStoreBtn.SetActive(true);
@@ -784,14 +781,14 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 	{
 		NGUIManager.ActivateCodeEvent("DeathScreen_RestartBtn_Activate");
 		UIEventListener.Get(this.retryBtn).onClick = new UIEventListener.VoidDelegate(onClickGameOver_PlayAgain);
-		GameObject gameObject = GameObject.Find("PlayAgainBtn");
-		if (gameObject)
+		GameObject playAgainObj = GameObject.Find("PlayAgainBtn");
+		if (playAgainObj)
 		{
-			UIEventListener.Get(gameObject).onClick = new UIEventListener.VoidDelegate(onClickGameOver_PlayAgain);
+			UIEventListener.Get(playAgainObj).onClick = new UIEventListener.VoidDelegate(onClickGameOver_PlayAgain);
 			this.showPlayAgain = true;
 			if (!this.showingPlayerScreen && !NGUIManager.isShowingHighlight)
 			{
-				NGUIManager.SetSelectedObject(gameObject);
+				NGUIManager.SetSelectedObject(playAgainObj);
 			}
 		}
 		if (this.Game())

@@ -326,7 +326,7 @@ public class NGUIScreen_Launch : NGUIScreen_Base, LatestNewsListener
 
         if (gamerTextBtnKeys.gameObject.activeSelf)
         {
-            UIButtonKeys gamerNameBtn = (UIButtonKeys)modeList.transform.GetChild(modeList.transform.childCount - 1).GetComponent<UIButtonKeys>();
+            UIButtonKeys gamerNameBtn = modeList.transform.GetChild(modeList.transform.childCount - 1).GetComponent<UIButtonKeys>();
             gamerNameBtn.onDown = gamerTextBtnKeys.gameObject;
             gamerTextBtnKeys.onUp = gamerNameBtn.gameObject;
             UIEventListener.Get(gamerTextBtnKeys.gameObject).onClick -= Platform.OnProfileClicked;
