@@ -657,7 +657,7 @@ public class GooglePlayPlatform : MonoBehaviour, IPlatform
             byte[] saveData = save_data;
 
             var stats = GameState.Instance().mStatsLogic;
-            var currentLevelStats = (PlayerCurrentStats)GameState.Instance().mStats;
+            var currentLevelStats = GameState.Instance().mStats;
             var seconds_played = stats.GetStat(currentLevelStats, PlayerStatType.SecondsPlayed, true);
             int minutes = (int)(seconds_played / 60);
             int seconds = (int)(seconds_played % 60);
@@ -728,23 +728,23 @@ public class GooglePlayPlatform : MonoBehaviour, IPlatform
             yield break;
         }
 
-        SaveGame.SaveKeyValue[] saveMath = null;
+        SaveGame.SaveKeyValue[] saveKeyValues = null;
 
         if (PlayerPrefs.HasKey("XmlSerializedGameData"))
         {
             var serializer = new XmlSerializer(typeof(SaveGame.SaveKeyValue[]));
             using (TextReader reader = new StringReader(PlayerPrefs.GetString("XmlSerializedGameData")))
             {
-                saveMath = (SaveGame.SaveKeyValue[])serializer.Deserialize(reader);
+                saveKeyValues = (SaveGame.SaveKeyValue[])serializer.Deserialize(reader);
             }
         }
         else
         {
             Debug.Log("No save file found locally, returning fresh save data");
-            saveMath = SaveGame.GetFreshSaveData();
+            saveKeyValues = SaveGame.GetFreshSaveData();
         }
 
-        onComplete(saveMath);
+        onComplete(saveKeyValues);
 
         yield break;
     }
@@ -767,9 +767,9 @@ public class GooglePlayPlatform : MonoBehaviour, IPlatform
         {
             if (status == SavedGameRequestStatus.Success)
             {
-                SaveGame.SaveKeyValue[] saveMath = null;
-                saveMath = SaveGame.ParseLoadedBytes(data);
-                onComplete(saveMath);
+                SaveGame.SaveKeyValue[] saveKeyValues = null;
+                saveKeyValues = SaveGame.ParseLoadedBytes(data);
+                onComplete(saveKeyValues);
                 finished = true;
             }
             else
@@ -876,7 +876,7 @@ public class GooglePlayPlatform : MonoBehaviour, IPlatform
         return null;
     }
 
-    public List<WorldInfo> GetLocaUserlUGCLevelInfo()
+    public List<WorldInfo> GetLocalUserUGCLevelInfo()
     {
         return null;
     }
