@@ -137,8 +137,8 @@ public class AdManager : MonoBehaviour
 		if (lastDate == 0)
 			return -1;
 
-		DateTime timeSinceLast = new DateTime(lastDate).AddHours(AD_RESET_TIME);
-		int hours = (int)Math.Ceiling((timeSinceLast - DateTime.Now).TotalHours);
+		DateTime nextAdTime = new DateTime(lastDate).AddHours(AD_RESET_TIME);
+		int hours = (int)Math.Ceiling((nextAdTime - DateTime.Now).TotalHours);
 		return hours;
 	}
 

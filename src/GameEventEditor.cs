@@ -155,12 +155,12 @@ public class GameEventEditor : ScriptableObject
 
 			// Group panes are a fixed 300 wide; any other event takes the remaining width. With w
 			// = 1000 and two groups before it, the event pane gets 1000 - 600 = 400.
-			bool drawingLastPane = eventEditingPath[i] is GameEventGroup;
+			bool drawingGroupPane = eventEditingPath[i] is GameEventGroup;
 
-			if(drawingLastPane)
+			if(drawingGroupPane)
 				editorWidth = 300;
 
-			if(!drawingLastPane)
+			if(!drawingGroupPane)
 				editorWidth = w - wSoFar;
 
 			wSoFar += editorWidth;

@@ -54,12 +54,12 @@ public class GameUtilities : MonoBehaviour
 		return world.requiredItemID == 0 || gameState.mStatsLogic.IsItemUnlocked(gameState.mStats, world.requiredItemID);
 	}
 
-	public static int Wrap(int number, int lowerBound, int uppperBound)
+	public static int Wrap(int number, int lowerBound, int upperBound)
 	{
-        int num = uppperBound - lowerBound + 1; //clamp number correctly for the universe
+        int rangeSize = upperBound - lowerBound + 1; //clamp number correctly for the universe
         if (number < lowerBound) //if its below the lowerbound add the total number of options
-            number += num * ((lowerBound - number) / num + 1);
-		return lowerBound + (number - lowerBound) % num; //if it goes out of range bring it to the opposite end 
+            number += rangeSize * ((lowerBound - number) / rangeSize + 1);
+		return lowerBound + (number - lowerBound) % rangeSize; //if it goes out of range bring it to the opposite end 
 	}
 
 	public static double Max(double a, double b)

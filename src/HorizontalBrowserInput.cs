@@ -35,11 +35,11 @@ public class HorizontalBrowserInput : MonoBehaviour
 		}
 		else if (Input.GetMouseButtonUp(0) && !mBackgrounded)
 		{
-			Vector3 endMousePos = Input.mousePosition - startMousePos;
+			Vector3 dragOffset = Input.mousePosition - startMousePos;
 			draggable.UpdateOffset(Vector3.zero);
-			if (endMousePos.x < -200)
+			if (dragOffset.x < -200)
 				listener.BrowseRight();
-			else if (endMousePos.x > 200)
+			else if (dragOffset.x > 200)
 				listener.BrowseLeft();
 		}
 

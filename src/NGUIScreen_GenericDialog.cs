@@ -135,9 +135,9 @@ public class NGUIScreen_GenericDialog : NGUIScreen_Base
     {
         if (onOKInputMessage != null)
         {
-            StringDialogMessageValidate msg = onOKInputMessage;
-            string resultMessage = this.onOKInputMessage((string)inputBox.value);
-            if (msg == this.onOKInputMessage)
+            StringDialogMessageValidate validator = onOKInputMessage;
+            string resultMessage = this.onOKInputMessage(inputBox.value);
+            if (validator == this.onOKInputMessage)
             {
                 if (resultMessage == "")
                 {

@@ -120,7 +120,7 @@ public class NGUI_ListPopulator : MonoBehaviour
         if (scaleToTotalSize != 0 && Data.Count > 0 && button)
         {
             float dataCount = Data.Count;
-            float _vertSize = scaleToTotalSize - ((dataCount - 1) * (float)scalePadding);
+            float _vertSize = scaleToTotalSize - ((dataCount - 1) * scalePadding);
             float _fitVertSize = _vertSize / dataCount;
             button.height = Mathf.Min(originalButtonHeight, (int)_fitVertSize);
         }
@@ -150,14 +150,14 @@ public class NGUI_ListPopulator : MonoBehaviour
         /*Create a Clone of the prefab that you can delete -- will want to clear the previous list
          just in case
         */
-        foreach (Hashtable kvp in itemData)
+        foreach (Hashtable itemEntry in itemData)
         {
             GameObject newInstance = NGUITools.AddChild(gameObject, prefabItem);
 
             newInstance.SetActive(true);
             newInstance.name = (itemNamePrefix + idx);
-            SetupPrefabInstanceWithItemData(kvp, itemLookup, newInstance);
-            SetupSpecialKeys(kvp, newInstance);
+            SetupPrefabInstanceWithItemData(itemEntry, itemLookup, newInstance);
+            SetupSpecialKeys(itemEntry, newInstance);
             idx++;
         }
 

@@ -18,9 +18,9 @@ public class NotificationManager : MonoBehaviour {
 		public int mDesiredHour;
 		public NotificationID mId;
 
-		public NotificationDef(NotificationID id, int time, string title, string message) {
+		public NotificationDef(NotificationID id, int hour, string title, string message) {
 			mId = id;
-			mDesiredHour = time;
+			mDesiredHour = hour;
 			mTitle = title;
 			mMessage = message;
 		}
@@ -98,19 +98,19 @@ public class NotificationManager : MonoBehaviour {
 	private void CheckIntent() {
 		AndroidJavaClass thisClassUnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject thisUnityPlayerActivity = thisClassUnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-		AndroidJavaObject mIntent = thisUnityPlayerActivity.Call<AndroidJavaObject>("getIntent");
-		AndroidJavaObject bundle = mIntent.Call<AndroidJavaObject>("getExtras");
+		AndroidJavaObject intent = thisUnityPlayerActivity.Call<AndroidJavaObject>("getIntent");
+		AndroidJavaObject bundle = intent.Call<AndroidJavaObject>("getExtras");
 		if (null != bundle) {
 			string bundle_string = bundle.Call<string>("toString");
 		}
-		string mdata = mIntent.Call<string>("getDataString");
-		int nid = mIntent.Call<int>("getIntExtra", "NotificationId", -1);
+		string dataString = intent.Call<string>("getDataString");
+		int nid = intent.Call<int>("getIntExtra", "NotificationId", -1);
 		if (nid != -1) {
 			// Avoid handling the same intent twice
-			int consumed = mIntent.Call<int>("getIntExtra", "Consumed", 0);
+			int consumed = intent.Call<int>("getIntExtra", "Consumed", 0);
 			if (consumed == 0) {
-				mIntent.Call<AndroidJavaObject>("putExtra", "Consumed", 1);
-				string notificationTitle = mIntent.Call<string>("getStringExtra", "title");
+				intent.Call<AndroidJavaObject>("putExtra", "Consumed", 1);
+				string notificationTitle = intent.Call<string>("getStringExtra", "title");
 				var notificationid = (NotificationID) nid;
 				CylelinAnalytics.SendNotificationClick(notificationid.ToString());
 				Debug.Log("Notification Intent: " + notificationid.ToString() + " " + notificationTitle);
@@ -125,7 +125,7 @@ public class NotificationManager : MonoBehaviour {
 		if (null != bundle) {
 			bundle.Dispose();
 		}
-		mIntent.Dispose();
+		intent.Dispose();
 		thisUnityPlayerActivity.Dispose();
 		thisClassUnityPlayer.Dispose();
 	}

@@ -13,12 +13,12 @@ public class PerformanceTester : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 	}
-	void AddBuildings(int num) {
+	void AddBuildings(int count) {
 		var xRangeStart = 0;
 		var xRangeEnd = 3000;
-		for (int i = 0; i < num; i++) {
+		for (int i = 0; i < count; i++) {
 			var prefab = buildingPrefabs [Random.Range (0, buildingPrefabs.Length)];
-			var go = (GameObject)GameObject.Instantiate (prefab, new Vector3 (Random.Range (xRangeStart, xRangeEnd), 0, Random.Range(xRangeStart, xRangeEnd)), prefab.transform.rotation);
+			GameObject.Instantiate (prefab, new Vector3 (Random.Range (xRangeStart, xRangeEnd), 0, Random.Range(xRangeStart, xRangeEnd)), prefab.transform.rotation);
 		}
 	}
 

@@ -57,7 +57,7 @@ public class WhizTrigger : MonoBehaviour
         testLeft = !testLeft;
     }
 
-    bool TestRay(ref Vector3 test, float testAngle)
+    bool TestRay(ref Vector3 lastHit, float testAngle)
     {
         Vector3 rayDir = Quaternion.Euler(0, testAngle, 0) * _transform.forward;
 
@@ -67,9 +67,9 @@ public class WhizTrigger : MonoBehaviour
         {
             // The hit point must move more than distanceThreshold (5 by default) from the last
             // whiz on that side. Otherwise one building face would replay the sound every test.
-            if(Vector3.Distance(test, rHit.point) > distanceThreshold)
+            if(Vector3.Distance(lastHit, rHit.point) > distanceThreshold)
             {
-                test = rHit.point;
+                lastHit = rHit.point;
                 GameState.Instance().spawnManager.PlayWhizby(rHit.point, 0.0f);
                 return true;
             }

@@ -169,7 +169,7 @@ public class WorldSpawnManager : MonoBehaviour
         }
         else
         {
-            go = (GameObject)Instantiate(s.prefab);
+            go = Instantiate(s.prefab);
             go.name = s.id;
             go.transform.parent = transform;
         }
