@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-// Token: 0x020001BF RID: 447
 public class NGUIScreen_GameOver : NGUIScreen_Base
 {
-	// Token: 0x0600107C RID: 4220 RVA: 0x0000E470 File Offset: 0x0000C670
 	public override void OnEnable()
 	{
 		base.OnEnable();
@@ -58,7 +56,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		NGUIManager.Instance().screen_Objectives.UpdateSelectedAbilities(this.ThePlayer());
 	}
 
-	// Token: 0x0600107E RID: 4222 RVA: 0x0000E768 File Offset: 0x0000C968
 	private void AdFinished(bool success, string error)
 	{
 		if (success)
@@ -77,7 +74,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x0600107F RID: 4223 RVA: 0x0000E830 File Offset: 0x0000CA30
 	public void OnStoreLoadComplete(bool success, string error)
 	{
 		if (success)
@@ -91,7 +87,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x06001080 RID: 4224 RVA: 0x0000E890 File Offset: 0x0000CA90
 	public void onClickFullVersion(GameObject obj)
 	{
 		if (!IAPManager.IsStoreReady())
@@ -109,7 +104,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x06001081 RID: 4225 RVA: 0x0000E914 File Offset: 0x0000CB14
 	public void PurchaseComplete(bool success, string error, string id)
 	{
 		if (success)
@@ -123,7 +117,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x06001082 RID: 4226 RVA: 0x0000E9A4 File Offset: 0x0000CBA4
 	private void UpdateLeaderboardBTN()
 	{
 		bool isPrologue = false;
@@ -145,13 +138,11 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x06001084 RID: 4228 RVA: 0x0000EA25 File Offset: 0x0000CC25
 	private void OnPlayerPanelDismissed()
 	{
 		this.showingPlayerScreen = false;
 	}
 
-	// Token: 0x06001085 RID: 4229 RVA: 0x0000EA30 File Offset: 0x0000CC30
 	public override void OnDisable()
 	{
 		base.OnDisable();
@@ -164,7 +155,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		this.showPlayAgain = false;
 	}
 
-	// Token: 0x06001086 RID: 4230 RVA: 0x0000EA70 File Offset: 0x0000CC70
 	public void WatchAdEndGame()
 	{
 		if (Application.internetReachability != NetworkReachability.NotReachable)
@@ -179,7 +169,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 	}
 
 	
-	// Token: 0x06001087 RID: 4231 RVA: 0x0000EAFC File Offset: 0x0000CCFC
 	private void onClickGameOver_PlayAgain(GameObject obj)
 	{
 		if (IAPManager.IsLimitedDemo() && GameState.Instance().mDemoLives <= 0)
@@ -193,7 +182,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x06001088 RID: 4232 RVA: 0x0000EB2F File Offset: 0x0000CD2F
 	private IEnumerator WaitForFakeAd()
 	{
 		yield return new WaitForSeconds(30f);
@@ -202,7 +190,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x06001089 RID: 4233 RVA: 0x0000EB4A File Offset: 0x0000CD4A
 	private void onClick_Main(GameObject obj)
 	{
 		if (this.Game())
@@ -211,7 +198,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x0600108A RID: 4234 RVA: 0x0000EB6C File Offset: 0x0000CD6C
 	public void SetRankLabelText(string text, bool instant = false)
 	{
 		if (instant || !base.gameObject.activeInHierarchy)
@@ -224,7 +210,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x0600108B RID: 4235 RVA: 0x0000EB9B File Offset: 0x0000CD9B
 	private IEnumerator DoSetRankLableText(string text)
 	{
 		this.rankLabel.gameObject.SendMessage("OnClick");
@@ -233,7 +218,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x0600108C RID: 4236 RVA: 0x0000EBB1 File Offset: 0x0000CDB1
 	private void ScoreSubmitted()
 	{
 		this.submittedScore = true;
@@ -243,7 +227,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x0600108D RID: 4237 RVA: 0x0000EBE1 File Offset: 0x0000CDE1
 	private void ScoreFailed(string reason)
 	{
 		this.SetRankLabelText("Score submission error!", false);
@@ -251,7 +234,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		Debug.Log("Score submission error: " + reason);
 	}
 
-	// Token: 0x0600108E RID: 4238 RVA: 0x0000EC04 File Offset: 0x0000CE04
 	public void OnClickStore()
 	{
 		if (RaceTheSunHUD.Instance())
@@ -262,13 +244,11 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		NGUIManager.Instance().screen_Store.EnableScreen();
 	}
 
-	// Token: 0x0600108F RID: 4239 RVA: 0x0000EC34 File Offset: 0x0000CE34
 	private void OnScoreUpload()
 	{
 		this.SetRankLabelText("Submitted Score. Calculating Rank...", false);
 	}
 
-	// Token: 0x06001090 RID: 4240 RVA: 0x0000EC54 File Offset: 0x0000CE54
 	private void OnRankCalculated(int rank)
 	{
 		if (rank > 0)
@@ -281,13 +261,11 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x06001091 RID: 4241 RVA: 0x0000EC93 File Offset: 0x0000CE93
 	private void OnScoreUploadFailed(string reason)
 	{
 		this.SetRankLabelText("Failed to submit score:\n" + reason, false);
 	}
 
-	// Token: 0x06001092 RID: 4242 RVA: 0x0000ECA8 File Offset: 0x0000CEA8
 	public void NotifyRoundFinished(string deathMessage, bool newHighScore)
 	{
 		this.submittedScore = false;
@@ -306,19 +284,16 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x06001093 RID: 4243 RVA: 0x0000ED5B File Offset: 0x0000CF5B
 	public void NotifySubmittedScore()
 	{
 		this.submittedScore = true;
 	}
 
-	// Token: 0x06001094 RID: 4244 RVA: 0x0000ED64 File Offset: 0x0000CF64
 	public void CalulateRankFailed(string message)
 	{
 		this.SetRankLabelText(message, false);
 	}
 
-	// Token: 0x06001095 RID: 4245 RVA: 0x0000EE47 File Offset: 0x0000D047
 	public IEnumerator DoObjectivesHint()
 	{
 		Player player = this.ThePlayer();
@@ -337,7 +312,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x06001096 RID: 4246 RVA: 0x0000EE53 File Offset: 0x0000D053
 	private IEnumerator WaitForGameOverScreenToBeTopMost()
 	{
 		while (NGUIManager.TopMostScreen() != this)
@@ -347,7 +321,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x06001097 RID: 4247 RVA: 0x0000EE6E File Offset: 0x0000D06E
 	private IEnumerator DoAssignAbilitiesHint()
 	{
 		this.configureShipBtn.SetActive(false);
@@ -364,7 +337,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x06001098 RID: 4248 RVA: 0x0000EE7A File Offset: 0x0000D07A
 	private IEnumerator DoDailyChallengeHint()
 	{
 		if (SaveGame.GetInt("didDailyChallengeHint", 0) == 0)
@@ -381,7 +353,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x06001099 RID: 4249 RVA: 0x0000EE86 File Offset: 0x0000D086
 	private IEnumerator DoStoreHint()
 	{
 		if (SaveGame.GetInt("didStoreHint", 0) == 0)
@@ -400,7 +371,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x0600109A RID: 4250 RVA: 0x0000EE92 File Offset: 0x0000D092
 	private void OnClickGameOver_PlayerScreen()
 	{
 		this.showingPlayerScreen = true;
@@ -411,19 +381,16 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x0600109B RID: 4251 RVA: 0x0000EEBE File Offset: 0x0000D0BE
 	public override void ResetDefaultSelection()
 	{
 		this.showingPlayerScreen = false;
 	}
 
-	// Token: 0x0600109C RID: 4252 RVA: 0x0000EEC7 File Offset: 0x0000D0C7
 	private void onClickGameOver_GotoLeaderboards(GameObject obj)
 	{
 		this.Game().ActivateLeaderboard(this.Game().currentMasterWorldInfo);
 	}
 
-	// Token: 0x0600109D RID: 4253 RVA: 0x0000EEE0 File Offset: 0x0000D0E0
 	private void onClickGameOver_Share(GameObject obj)
 	{
 		Player mPlayer = GameState.Instance().mPlayer;
@@ -459,7 +426,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		string.Format(msg, statText, deathMethodText);
 	}
 
-	// Token: 0x0600109E RID: 4254 RVA: 0x0000F039 File Offset: 0x0000D239
 	public void onClickGameOver_ControlsToggle(GameObject source)
 	{
 		if (GameState.IsVRMode())
@@ -469,13 +435,11 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		this.UpdateControlsToggleLabel();
 	}
 
-	// Token: 0x0600109F RID: 4255 RVA: 0x0000F062 File Offset: 0x0000D262
 	private void UpdateControlsToggleLabel()
 	{
 		NGUIScreen_GameHud.UpdateControlsToggleLabel(this.controlsToggleLabel);
 	}
 
-	// Token: 0x060010A0 RID: 4256 RVA: 0x0000F074 File Offset: 0x0000D274
 	public void UpdateRoundStatsScreen(GameState game)
 	{
 		Player player = (!game) ? null : game.mPlayer;
@@ -510,7 +474,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		}
 	}
 
-	// Token: 0x060010A1 RID: 4257 RVA: 0x0000F2B8 File Offset: 0x0000D4B8
 	private double lerpDouble(double from, double to, double t)
 	{
 		if (t < 0.0)
@@ -524,13 +487,11 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		return (to - from) * t + from;
 	}
 
-	// Token: 0x060010A2 RID: 4258 RVA: 0x0000F2FD File Offset: 0x0000D4FD
 	public override void NotifyBecameTopmost()
 	{
 		base.NotifyBecameTopmost();
 	}
 
-	// Token: 0x060010A3 RID: 4259 RVA: 0x0000F305 File Offset: 0x0000D505
 	private IEnumerator DoScoreCountUp(float delay, float duration, long score)
 	{
 		yield return new WaitForSeconds(delay);
@@ -548,13 +509,11 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x060010A4 RID: 4260 RVA: 0x0000F32D File Offset: 0x0000D52D
 	private bool PressedAnyKey()
 	{
 		return Input.anyKeyDown || Input.GetMouseButtonDown(0);
 	}
 
-	// Token: 0x060010A5 RID: 4261 RVA: 0x0000F342 File Offset: 0x0000D542
 	private IEnumerator WaitForTriCountUp()
 	{
 		base.StartCoroutine(this.DoTriCountUp(0f, 2f));
@@ -567,7 +526,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x060010A6 RID: 4262 RVA: 0x0000F360 File Offset: 0x0000D560
 	private IEnumerator DoTriCountUp(float delay, float duration)
 	{
 		this.m_CountingTris = true;
@@ -638,7 +596,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x060010A7 RID: 4263 RVA: 0x0000F38E File Offset: 0x0000D58E
 	private IEnumerator DoFloatExtraTrisMessage(int newTriCount, string description, float holdTime, float countUpTimeMax)
 	{
 		GameObject newObj = UnityEngine.Object.Instantiate<GameObject>(this.m_ExtraTrisLabelTemplate.gameObject, this.m_RoundTrisCounter.transform.position, this.m_ExtraTrisLabelTemplate.transform.rotation);
@@ -659,14 +616,12 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x060010A8 RID: 4264 RVA: 0x0000F3C4 File Offset: 0x0000D5C4
 	public void CountUpTrisOnLabel(UILabel label, int startCount, int targetCount, float lerpTime)
 	{
 		label.StopAllCoroutines();
 		label.StartCoroutine(this.DoCountUpTrisOnLabel(label, startCount, targetCount, lerpTime));
 	}
 
-	// Token: 0x060010A9 RID: 4265 RVA: 0x0000F3E0 File Offset: 0x0000D5E0
 	private IEnumerator DoCountUpTrisOnLabel(UILabel label, int startCount, int targetCount, float lerpTime)
 	{
 		StringBuilder labelHelper = new StringBuilder();
@@ -694,7 +649,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x060010AA RID: 4266 RVA: 0x0000F412 File Offset: 0x0000D612
 	private IEnumerator DoStatsLabelUpdates()
 	{
 		this.endGameStatsIndex = 0;
@@ -714,7 +668,6 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		yield break;
 	}
 
-	// Token: 0x060010AB RID: 4267 RVA: 0x0000F42D File Offset: 0x0000D62D
 	private IEnumerator DoEndGameSequence()
 	{
 		this.m_RoundTrisParent.gameObject.SetActive(false);
@@ -816,73 +769,50 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		return null;
 	}
 
-	// Token: 0x04000BEE RID: 3054
 	private int nDeathTipIndex;
 
-	// Token: 0x04000BEF RID: 3055
 	public NGUIScreen_ObjectivesPanel objectivesPanel;
 
-	// Token: 0x04000BF0 RID: 3056
 	public UILabel scoreLabel;
 
-	// Token: 0x04000BF1 RID: 3057
 	private bool initialized;
 
-	// Token: 0x04000BF2 RID: 3058
 	private bool gotNewHighScore;
 
-	// Token: 0x04000BF3 RID: 3059
 	private bool showingPlayerScreen;
 
-	// Token: 0x04000BF4 RID: 3060
 	private bool showedObjectivesHint;
 
-	// Token: 0x04000BF5 RID: 3061
 	public bool submittedScore;
 
-	// Token: 0x04000BF6 RID: 3062
 	public bool shouldCalculateRank;
 
-	// Token: 0x04000BF7 RID: 3063
 	public GameObject configureShipBtn;
 
-	// Token: 0x04000BF8 RID: 3064
 	public GameObject mStoreBtn;
 
-	// Token: 0x04000BF9 RID: 3065
 	public GameObject playAgainBtn;
 
-	// Token: 0x04000BFA RID: 3066
 	public GameObject retryBtn;
 
-	// Token: 0x04000BFB RID: 3067
 	public GameObject leaderboardBtn;
 
-	// Token: 0x04000BFC RID: 3068
 	public GameObject shareBtn;
 
-	// Token: 0x04000BFD RID: 3069
 	public GameObject m_UpsellButtonRoot;
 
-	// Token: 0x04000BFF RID: 3071
 	public AudioClip m_TriCountUpSound;
 
-	// Token: 0x04000C00 RID: 3072
 	public float m_TriCountUpSoundDelay = 0.05f;
 
-	// Token: 0x04000C01 RID: 3073
 	public int m_TriCountUpCurrentValue;
 
-	// Token: 0x04000C02 RID: 3074
 	public Transform m_RoundTrisParent;
 
-	// Token: 0x04000C03 RID: 3075
 	public UILabel m_RoundTrisCounter;
 
-	// Token: 0x04000C04 RID: 3076
 	public UILabel m_ExtraTrisLabelTemplate;
 
-	// Token: 0x04000C05 RID: 3077
 	private string[] m_DailyRewardEmoticons = new string[]
 	{
 		"daily_emoticon00",
@@ -890,63 +820,43 @@ public class NGUIScreen_GameOver : NGUIScreen_Base
 		"daily_emoticon02"
 	};
 
-	// Token: 0x04000C06 RID: 3078
 	public UILabel rankLabel;
 
-	// Token: 0x04000C07 RID: 3079
 	public UILabel countdownLabel;
 
-	// Token: 0x04000C08 RID: 3080
 	public UILabel endGameRunStatsLabel;
 
-	// Token: 0x04000C09 RID: 3081
 	public UILabel endGameEpitaph;
 
-	// Token: 0x04000C0C RID: 3084
 	public UILabel totalTris;
 
-	// Token: 0x04000C0D RID: 3085
 	public Transform dailyChallengeFocus;
 
-	// Token: 0x04000C0E RID: 3086
 	public UILabel highscoreBanner;
 
-	// Token: 0x04000C0F RID: 3087
 	public GameObject controlsToggleButton;
 
-	// Token: 0x04000C10 RID: 3088
 	public UILabel controlsToggleLabel;
 
-	// Token: 0x04000C11 RID: 3089
 	public UILabel resetBtnLabel;
 
-	// Token: 0x04000C12 RID: 3090
 	public GameObject resetImage;
 
-	// Token: 0x04000C13 RID: 3091
 	public GameObject fullVersionBtn;
 
-	// Token: 0x04000C14 RID: 3092
 	public UILabel fullVersionLabel;
 
-	// Token: 0x04000C15 RID: 3093
 	private bool showPlayAgain;
 
-	// Token: 0x04000C16 RID: 3094
 	private string[] endGameStats;
 
-	// Token: 0x04000C17 RID: 3095
 	private int endGameStatsIndex;
 
-	// Token: 0x04000C18 RID: 3096
 	private string[] specialOfferText;
 
-	// Token: 0x04000C19 RID: 3097
 	private int offerIndex;
 
-	// Token: 0x04000C1A RID: 3098
 	private bool m_CountingTris;
 
-	// Token: 0x04000C1B RID: 3099
 	private CurrentGameState lastGameState = CurrentGameState.GS_Unititialized;
 }
